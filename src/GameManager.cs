@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using AppodealAds.Unity.Api;
-using AppodealAds.Unity.Common;
 using DalraVo;
 using DalraVo.TransportLayer;
 using DalraVo.TransportLayer.Production;
@@ -816,10 +815,18 @@ public class GameManager : MonoBehaviour
 
     public void OnEnable()
     {
+        TransportLayer.AdManager.OnRewardedVideoShowEvent += HandleRewardedAdShowCall;
+        TransportLayer.AdManager.OnRewardedVideoShowEvent += AdManager_OnRewardedAdResultCall;
+        TransportLayer.AdManager.OnInterstitialShowEvent += OnInterstitialShowEventCall;
+        TransportLayer.AdManager.OnInterstitialShowEvent += HandleInterstitialAdShowCall;
     }
 
     public void OnDisable()
     {
+        TransportLayer.AdManager.OnRewardedVideoShowEvent -= HandleRewardedAdShowCall;
+        TransportLayer.AdManager.OnRewardedVideoShowEvent -= AdManager_OnRewardedAdResultCall;
+        TransportLayer.AdManager.OnInterstitialShowEvent -= OnInterstitialShowEventCall;
+        TransportLayer.AdManager.OnInterstitialShowEvent -= HandleInterstitialAdShowCall;
     }
 
     private void CheckAndInitializeNotification()
@@ -2944,6 +2951,7 @@ public class GameManager : MonoBehaviour
     {
         if (SaveManager.Instance.state.isActiveVibration)
         {
+            Handheld.Vibrate();
         }
     }
 

@@ -385,7 +385,7 @@ public class TimeOutPanel : Panel
         // panelSequence is stored so the button handlers can kill it, along with any OnComplete
         // chain it would trigger.
         panelSequence = DOTween.Sequence().Append(bannerLevelTextRectTransform.DOScale(textScaleUpValue, scaleUpAnimTime));
-        if (GameManager.Instance.gameType == GameManager.GameType.CLASSIC_MODE && GameManager.Instance.currentLevelCount < GameManager.Instance.gameConfig.levelConfigList.Count)
+        if (GameManager.Instance.gameType == GameManager.GameType.CLASSIC && GameManager.Instance.currentLevelCount < GameManager.Instance.gameConfig.levelConfigList.Count)
         {
             // levelToVersus is the number of levels left before duels. For example, 10 configured
             // levels at level 8 give "2 Levels to Versus Mode!".
@@ -600,7 +600,7 @@ public class TimeOutPanel : Panel
             if (GameManager.Instance.playerPlacement == 1)
                 isFirstPlace = true;
         }
-        else if (GameManager.Instance.gameType == GameManager.GameType.CLASSIC_MODE)
+        else if (GameManager.Instance.gameType == GameManager.GameType.CLASSIC)
         {
             // In classic mode, a top-three place counts as first place here unless the round
             // failed.

@@ -3,7 +3,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using WeltatecGames.Utilities;
 using DG.Tweening;
 using TMPro;
 

@@ -5,7 +5,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using WeltatecGames.Utilities;
 using DalraVo.TransportLayer;
 using DG.Tweening;
 using TMPro;

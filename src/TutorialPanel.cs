@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using WeltatecGames.Utilities;
 using TMPro;
 using DG.Tweening;
 

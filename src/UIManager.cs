@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using WeltatecGames.Utilities;
 
 /// <summary>
 /// Stack-based panel manager: one current screen, an optional popup on top, and a history stack for

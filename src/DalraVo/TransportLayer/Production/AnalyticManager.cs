@@ -1,9 +1,7 @@
 using System.Collections.Generic;
-using DalraVo.TransportLayer.EData;
 using GameAnalyticsSDK;
 using Firebase;
 using Firebase.Analytics;
-using DalraVo.Extentions;
 
 namespace DalraVo.TransportLayer.Production
 {

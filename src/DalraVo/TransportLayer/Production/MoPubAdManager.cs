@@ -240,7 +240,7 @@ namespace DalraVo.TransportLayer.Production
       try
       {
         var customEventName = string.Format("{0}_{1}", eventName, "Mopub");
-        AnalyticManager.SendEvent(customEventName, new AnalyticPlatform[] { AnalyticPlatform.GameAnalytics, AnalyticPlatform.Firebase, AnalyticPlatform.Facebook });
+        TransportLayer.AnalyticManager.SendEvent(customEventName, new AnalyticPlatform[] { AnalyticPlatform.GameAnalytics, AnalyticPlatform.Firebase, AnalyticPlatform.Facebook });
       }
       catch (System.Exception)
       {

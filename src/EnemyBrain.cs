@@ -1,0 +1,309 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// An AI snake's mind: it steers to the nearest uneaten targets of the arena (sometimes a chain of
+/// several close ones), and keeps its score in step with the player's as StartGame planned it. In
+/// the round whose index is its failLevelId it trails: it never gets above the player's score
+/// times its loser factor, above any other rival still playing, or more than the round's
+/// limitScoreForLoserAI above its starting score, so it ranks last and is eliminated. Otherwise it
+/// aims at the player's score times its winner factor, or its better factor when it is flagged
+/// better for the round (and in head-to-head duels): every AIRandomScoreInterval share of the
+/// round time it gains an AIRandomScore share of what it lacks.
+/// </summary>
+public class EnemyBrain : MonoBehaviour
+{
+    // Seconds after which a target not reached is given up for another.
+    private const float MaxChaseTime = 4f;
+    // How close an AI must come to a spawn point it wanders to when no target is left.
+    private const float WanderReachDistance = 2f;
+
+    [HideInInspector] public int failLevelId;
+    [HideInInspector] public float multipleTargetingChance;
+    [HideInInspector] public float loserAIScoreFactor;
+    [HideInInspector] public float winnerAIScoreFactor;
+    [HideInInspector] public float betterAIScoreFactor;
+    [HideInInspector] public bool isFirstBetter;
+    [HideInInspector] public bool isSecondBetter;
+
+    private Snake snake;
+    private readonly List<Target> targetQueue = new List<Target>();
+    private Target ignoredTarget;
+    private Transform wanderPoint;
+    private float chaseTimer;
+    private float roundElapsedTime;
+    private float scoreTimer;
+    private float rotationSpeedFactor;
+    private int roundStartScore;
+    private bool isRoundPrepared;
+
+    void Awake()
+    {
+        snake = GetComponent<Snake>();
+    }
+
+    /// <summary>
+    /// Called by the snake when its round starts; the score plan is set at the round's first
+    /// playing frame, after GameManager has handed out the roles.
+    /// </summary>
+    public void OnRoundStarted()
+    {
+        targetQueue.Clear();
+        ignoredTarget = null;
+        wanderPoint = null;
+        chaseTimer = 0f;
+        roundElapsedTime = 0f;
+        isRoundPrepared = false;
+        rotationSpeedFactor = Random.Range(GameManager.Instance.gameConfig.rotationSpeedFactorMin,
+            GameManager.Instance.gameConfig.rotationSpeedFactorMax);
+    }
+
+    void Update()
+    {
+        if (GameManager.Instance.gameState != GameManager.GameState.GAME || snake.isDead)
+        {
+            return;
+        }
+
+        if (!isRoundPrepared)
+        {
+            PrepareRound();
+        }
+
+        roundElapsedTime += Time.deltaTime;
+        Steer();
+
+        scoreTimer -= Time.deltaTime;
+        if (scoreTimer <= 0f)
+        {
+            scoreTimer = NextScoreInterval();
+            GainRandomScore();
+        }
+    }
+
+    private void PrepareRound()
+    {
+        if (IsLoser())
+        {
+            // A score carried from earlier rounds is brought under the loser's cap.
+            snake.score = Mathf.Max(0, Mathf.Min(snake.score, GetLoserScoreCap()));
+            snake.UpdateScoreText();
+        }
+
+        roundStartScore = snake.score;
+        scoreTimer = NextScoreInterval();
+        isRoundPrepared = true;
+    }
+
+    private float NextScoreInterval()
+    {
+        GameManager.GameConfigs gameConfig = GameManager.Instance.gameConfig;
+        return Random.Range(gameConfig.AIRandomScoreIntervalMinFactor, gameConfig.AIRandomScoreIntervalMaxFactor) *
+               GameManager.Instance.GetCurrentLevelRoundTime();
+    }
+
+    private bool IsLoser()
+    {
+        return !GameManager.Instance.IsVersusMode() && failLevelId == GameManager.Instance.currentLevelCount - 1;
+    }
+
+    private bool IsBetter()
+    {
+        if (GameManager.Instance.IsVersusMode())
+        {
+            return true;
+        }
+
+        int round = GameManager.Instance.currentLevelCount - 1;
+        GameManager.BetterAISetting[] settings = GameManager.Instance.betterAISettingsOfLevels;
+        if (round < 0 || round >= settings.Length)
+        {
+            return false;
+        }
+
+        return (isFirstBetter && settings[round] != GameManager.BetterAISetting.NONE) ||
+               (isSecondBetter && settings[round] == GameManager.BetterAISetting.DOUBLE);
+    }
+
+    private int GetLoserScoreCap()
+    {
+        GameManager gameManager = GameManager.Instance;
+        float cap = gameManager.player.score * loserAIScoreFactor;
+
+        float limit = gameManager.GetCurrentLevel().limitScoreForLoserAI;
+        if (gameManager.gameType == GameManager.GameType.CLASSIC && gameManager.currentLevelCount >= 1 &&
+            gameManager.currentLevelCount <= gameManager.gameConfig.levelConfigList.Count)
+        {
+            limit = gameManager.gameConfig.levelConfigList[gameManager.currentLevelCount - 1].limitScoreForLoserAI;
+        }
+
+        if (limit > 0f && isRoundPrepared)
+        {
+            cap = Mathf.Min(cap, roundStartScore + limit);
+        }
+
+        List<Snake> snakeList = gameManager.snakeList;
+        for (int i = 0; i < snakeList.Count; i++)
+        {
+            Snake other = snakeList[i];
+            if (other != snake && other.enemyBrain != null && !other.isDead && !other.enemyBrain.IsLoser())
+            {
+                cap = Mathf.Min(cap, other.score - 1);
+            }
+        }
+
+        return (int) cap;
+    }
+
+    /// <summary>
+    /// The score an eaten object may add: all of it, except for a loser, which stops at its cap.
+    /// </summary>
+    public int LimitScoreGain(int gain)
+    {
+        if (GameManager.Instance.gameState != GameManager.GameState.GAME || !IsLoser())
+        {
+            return gain;
+        }
+
+        return Mathf.Clamp(GetLoserScoreCap() - snake.score, 0, gain);
+    }
+
+    private void GainRandomScore()
+    {
+        GameManager.GameConfigs gameConfig = GameManager.Instance.gameConfig;
+        float share = Random.Range(gameConfig.AIRandomScoreMinFactor, gameConfig.AIRandomScoreMaxFactor);
+        float gain;
+        if (IsLoser())
+        {
+            gain = (GetLoserScoreCap() - snake.score) * share * gameConfig.loserAIRandomScoreFactor;
+        }
+        else
+        {
+            float factor = IsBetter() ? betterAIScoreFactor : winnerAIScoreFactor;
+            gain = (GameManager.Instance.player.score * factor - snake.score) * share;
+        }
+
+        if (gain >= 1f)
+        {
+            snake.GainScore((int) gain);
+        }
+    }
+
+    private void Steer()
+    {
+        while (targetQueue.Count > 0 && targetQueue[0].isEaten)
+        {
+            targetQueue.RemoveAt(0);
+            chaseTimer = 0f;
+        }
+
+        if (targetQueue.Count == 0)
+        {
+            ChooseTargets();
+        }
+
+        Vector3 destination;
+        if (targetQueue.Count > 0)
+        {
+            chaseTimer += Time.deltaTime;
+            if (chaseTimer > MaxChaseTime)
+            {
+                ignoredTarget = targetQueue[0];
+                targetQueue.Clear();
+                chaseTimer = 0f;
+                return;
+            }
+
+            destination = targetQueue[0].transform.position;
+        }
+        else
+        {
+            Transform[] spawnPoints = GameManager.Instance.GetCurrentLevel().spawnPoints;
+            if (spawnPoints.Length == 0)
+            {
+                return;
+            }
+
+            if (wanderPoint == null ||
+                Vector3.Distance(wanderPoint.position, snake.thisTransform.position) < WanderReachDistance)
+            {
+                wanderPoint = spawnPoints[Random.Range(0, spawnPoints.Length)];
+            }
+
+            destination = wanderPoint.position;
+        }
+
+        snake.SteerTowards(destination - snake.thisTransform.position, rotationSpeedFactor, Time.deltaTime);
+    }
+
+    /// <summary>
+    /// The nearest uneaten target; after multipleTargetingStartTime, with multipleTargetingChance,
+    /// also the targets nearest after it, up to multipleTargetsCountFactor times the snake's level,
+    /// within multipleTargetingAreaFactor times its scale of the first.
+    /// </summary>
+    private void ChooseTargets()
+    {
+        Target[] targets = GameManager.Instance.GetCurrentLevel().targetArray;
+        Target first = FindNearest(targets, snake.thisTransform.position, Vector3.zero, float.MaxValue);
+        if (first == null)
+        {
+            first = FindNearest(targets, snake.thisTransform.position, Vector3.zero, float.MaxValue, true);
+        }
+
+        if (first == null)
+        {
+            return;
+        }
+
+        targetQueue.Add(first);
+        GameManager.GameConfigs gameConfig = GameManager.Instance.gameConfig;
+        if (roundElapsedTime < gameConfig.multipleTargetingStartTime || Random.value >= multipleTargetingChance)
+        {
+            return;
+        }
+
+        int count = Mathf.RoundToInt(gameConfig.multipleTargetsCountFactor * snake.currentLevel);
+        float area = gameConfig.multipleTargetingAreaFactor * snake.thisTransform.localScale.x;
+        while (targetQueue.Count < count)
+        {
+            Target next = FindNearest(targets, targetQueue[targetQueue.Count - 1].transform.position,
+                first.transform.position, area);
+            if (next == null)
+            {
+                break;
+            }
+
+            targetQueue.Add(next);
+        }
+    }
+
+    private Target FindNearest(Target[] targets, Vector3 from, Vector3 areaCenter, float areaRadius,
+        bool includeIgnored = false)
+    {
+        Target nearest = null;
+        float nearestDistance = float.MaxValue;
+        for (int i = 0; i < targets.Length; i++)
+        {
+            Target target = targets[i];
+            if (target.isEaten || targetQueue.Contains(target) || (!includeIgnored && target == ignoredTarget))
+            {
+                continue;
+            }
+
+            Vector3 position = target.transform.position;
+            if (areaRadius < float.MaxValue && Vector3.Distance(position, areaCenter) > areaRadius)
+            {
+                continue;
+            }
+
+            float distance = (position - from).sqrMagnitude;
+            if (distance < nearestDistance)
+            {
+                nearestDistance = distance;
+                nearest = target;
+            }
+        }
+
+        return nearest;
+    }
+}

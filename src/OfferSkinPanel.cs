@@ -1,0 +1,50 @@
+using DalraVo.TransportLayer;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Special offer: a random locked skin for a rewarded video.
+/// </summary>
+public class OfferSkinPanel : Panel
+{
+    public Button watchButton;
+    public Button closeButton;
+
+    private void Awake()
+    {
+        watchButton.onClick.AddListener(() =>
+        {
+            // The empty panel replaces this one while the ad plays.
+            UIManager.Instance.ShowPanel(Panel.Type.Empty);
+            AdsManager.Instance.showRewardVideo("offerSkin");
+            AnalyticUtility.SendEvent("UI_Button_OfferSkin_Watch", AnalyticPlatform.Firebase);
+            AnalyticUtility.LogUI_ButtonEvent("OfferSkin", "Watch");
+        });
+
+        closeButton.onClick.AddListener(() =>
+        {
+            GameManager.Instance.chooseColorObjects.SetActive(false);
+            UIManager.Instance.ReturnToPreviousPanel();
+            UIManager.Instance.timeOutPanel.isShowingSpecialOfferOrSkinUnlocked = false;
+            UIManager.Instance.timeOutPanel.ContinuePanelSequence();
+            AnalyticUtility.SendEvent("UI_Button_OfferSkin_Close", AnalyticPlatform.Firebase);
+            AnalyticUtility.LogUI_ButtonEvent("OfferSkin", "Close");
+        });
+    }
+
+    private void OnEnable()
+    {
+        // Coming back from the empty panel that covered the video keeps the skin that was offered,
+        // so the reward unlocks that one.
+        if (UIManager.Instance.GetLastPanelType() != Panel.Type.Empty || !GameManager.Instance.lastOfferSkin)
+        {
+            GameManager.Instance.lastOfferSkin = SaveManager.Instance.GetRandomLockedSkinController();
+        }
+
+        if (GameManager.Instance.lastOfferSkin)
+        {
+            GameManager.Instance.chooseColorObjects.SetActive(true);
+            UIManager.Instance.mainPanel.chooseSkin.SetSnake(GameManager.Instance.lastOfferSkin);
+        }
+    }
+}
