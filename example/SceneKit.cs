@@ -23,6 +23,12 @@ namespace Example
             return go;
         }
 
+        /// <summary>A prefab asset: outside the scene, copied active by Instantiate.</summary>
+        public static GameObject Prefab(string name, bool ui = false)
+        {
+            return UnityHost.Engine.MakePrefab(ui ? new GameObject(name, typeof(RectTransform)) : new GameObject(name));
+        }
+
         public static GameObject Child(Transform parent, string name, Vector3 localPosition = default(Vector3))
         {
             GameObject go = new GameObject(name);

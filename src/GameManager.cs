@@ -1283,7 +1283,7 @@ public class GameManager : MonoBehaviour
             if (!PlayerPrefs.HasKey("PlayerName") || string.IsNullOrEmpty(PlayerPrefs.GetString("PlayerName")))
             {
                 player.SetName("boas.io");
-                PlayerPrefs.SetString("PlayerName", this.player.name);
+                PlayerPrefs.SetString("PlayerName", this.player.snakeName);
                 PlayerPrefs.Save();
             }
             else

@@ -22,9 +22,13 @@ public class PlayerController : MonoBehaviour
     public void EnableInput()
     {
         isInputEnabled = true;
-        // A finger already down (the tutorial resumes on a drag) steers from where it is now.
+        // A finger already down counts as a touch and steers from where it is now.
         isPressed = Input.GetMouseButton(0);
         pressPosition = Input.mousePosition;
+        if (isPressed)
+        {
+            GoForward();
+        }
     }
 
     public void DisableInput()

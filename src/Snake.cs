@@ -79,7 +79,7 @@ public class Snake : MonoBehaviour
     /// </summary>
     private void EnsureInit()
     {
-        if (thisTransform == null)
+        if (rootTransform == null)
         {
             thisTransform = transform;
             rootTransform = thisTransform.parent;

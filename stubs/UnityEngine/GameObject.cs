@@ -12,6 +12,7 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool active = true;
         internal bool keepOnLoad;
+        internal bool isPrefabAsset;
         private string objectTag = "Untagged";
 
         public GameObject() : this("New Game Object")
@@ -51,7 +52,7 @@ namespace UnityEngine
             {
                 for (Transform t = transform; t != null; t = t.parentInternal)
                 {
-                    if (!t.gameObject.active)
+                    if (!t.gameObject.active || t.gameObject.isPrefabAsset)
                     {
                         return false;
                     }
