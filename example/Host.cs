@@ -32,6 +32,13 @@ namespace Example
         public static void Start(HostOptions options)
         {
             Engine.Reset();
+            MoPubAndroid.StandInReset();
+            UnityEngine.Advertisements.Advertisement.StandInReset();
+            AppodealAds.Unity.Api.Appodeal.StandInReset();
+            GameAnalyticsSDK.GameAnalytics.StandInReset();
+            Firebase.Analytics.FirebaseAnalytics.StandInReset();
+            Facebook.Unity.FB.StandInReset();
+            com.adjust.sdk.Adjust.StandInReset();
             Engine.EchoLog = options.Echo;
             Device.PersistentDataPath = options.ProfileDir;
             Device.RemoteSettingsFile = options.RemoteSettingsFile;

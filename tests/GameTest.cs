@@ -1,0 +1,99 @@
+using System;
+using System.IO;
+using System.Linq;
+using Example;
+using UnityHost;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    /// <summary>Starts the scene through the start (example/) on a fresh profile and drives it with typed lines.</summary>
+    public abstract class GameTest : IDisposable
+    {
+        protected readonly string ProfileDir = Path.Combine(Path.GetTempPath(), "snake-test-" + Guid.NewGuid().ToString("N"));
+        protected readonly StringWriter Output = new StringWriter();
+
+        protected void Start(string remoteSettingsFile = null, int seed = 1)
+        {
+            Host.Output = Output;
+            Host.Start(new HostOptions { ProfileDir = ProfileDir, RemoteSettingsFile = remoteSettingsFile, Seed = seed, Echo = false });
+        }
+
+        /// <summary>Starts again on the same profile, as a new launch of the app.</summary>
+        protected void Restart(int seed = 2)
+        {
+            Host.Stop();
+            Start(Device.RemoteSettingsFile, seed);
+        }
+
+        protected static void Do(params string[] lines)
+        {
+            foreach (string line in lines)
+            {
+                Host.Execute(line);
+            }
+        }
+
+        protected static void Wait(float seconds)
+        {
+            Host.Wait(seconds);
+        }
+
+        protected static bool WaitUntil(Func<bool> condition, float maxSeconds)
+        {
+            return Engine.RunUntil(condition, maxSeconds);
+        }
+
+        protected static Panel.Type Top
+        {
+            get { return UIManager.Instance.GetTopPanelOrPopupType(); }
+        }
+
+        protected static GameManager Game
+        {
+            get { return GameManager.Instance; }
+        }
+
+        protected static SaveState Saved
+        {
+            get { return SaveManager.Instance.state; }
+        }
+
+        protected static bool Logged(string text)
+        {
+            return Engine.Log.Any(l => l.Contains(text));
+        }
+
+        /// <summary>Plays the tutorial to its end (touching after each pause), which starts a classic match.</summary>
+        protected static void PlayTutorial()
+        {
+            Do("click playButton");
+            for (int i = 0; i < 4 && !Saved.isTutorialFinished; i++)
+            {
+                WaitUntil(() => Game.gameState == GameManager.GameState.PAUSED || Saved.isTutorialFinished, 10f);
+                Wait(0.5f);
+                Do("touch 540 900", "release");
+            }
+            WaitUntil(() => Game.gameType == GameManager.GameType.ONE_LEVEL_MODE, 5f);
+        }
+
+        protected static void NoExceptions()
+        {
+            Assert.True(Engine.Exceptions.Count == 0, string.Join("\n", Engine.Exceptions.Select(e => e.ToString())));
+        }
+
+        public void Dispose()
+        {
+            Host.Stop();
+            try
+            {
+                Directory.Delete(ProfileDir, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+    }
+}
