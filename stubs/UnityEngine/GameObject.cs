@@ -46,18 +46,20 @@ namespace UnityEngine
 
         public bool activeSelf { get { return active; } }
 
+        private int activeVersion = -1;
+        private bool activeCached;
+
         public bool activeInHierarchy
         {
             get
             {
-                for (Transform t = transform; t != null; t = t.parentInternal)
+                if (activeVersion != Engine.HierarchyVersion)
                 {
-                    if (!t.gameObject.active || t.gameObject.isPrefabAsset)
-                    {
-                        return false;
-                    }
+                    activeVersion = Engine.HierarchyVersion;
+                    activeCached = !isDestroyed && active && !isPrefabAsset
+                        && (transform.parentInternal == null || transform.parentInternal.gameObject.activeInHierarchy);
                 }
-                return !isDestroyed;
+                return activeCached;
             }
         }
 
@@ -82,6 +84,7 @@ namespace UnityEngine
             }
             bool wasActive = activeInHierarchy;
             active = value;
+            Engine.HierarchyVersion++;
             if (wasActive != activeInHierarchy)
             {
                 Engine.PropagateActivation(this, !wasActive);
@@ -238,6 +241,7 @@ namespace UnityEngine
         [NonSerialized] internal bool awoken;
         [NonSerialized] internal bool enableCalled;
         [NonSerialized] internal bool started;
+        [NonSerialized] internal long order;
 
         public bool enabled
         {

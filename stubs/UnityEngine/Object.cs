@@ -157,6 +157,7 @@ namespace UnityEngine
         internal virtual void OnDestroyInternal()
         {
             isDestroyed = true;
+            UnityHost.Engine.HierarchyVersion++;
         }
     }
 

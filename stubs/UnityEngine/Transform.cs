@@ -167,6 +167,7 @@ namespace UnityEngine
                 parentInternal.children.Remove(this);
             }
             parentInternal = newParent;
+            Engine.HierarchyVersion++;
             if (newParent != null)
             {
                 newParent.children.Add(this);

@@ -17,25 +17,26 @@ namespace UnityHost
             pairs.Clear();
         }
 
-        internal void Step(List<GameObject> gameObjects)
+        internal void Step(List<Collider> all)
         {
             List<Collider> colliders = new List<Collider>();
             List<Bounds> bounds = new List<Bounds>();
-            foreach (GameObject go in gameObjects.ToArray())
+            bool anyTrigger = false;
+            foreach (Collider collider in all)
             {
-                if (go.isDestroyed || !go.activeInHierarchy)
+                if (collider.enabled && collider.gameObject.activeInHierarchy)
                 {
-                    continue;
+                    colliders.Add(collider);
+                    anyTrigger |= collider.isTrigger;
                 }
-                foreach (Component c in go.components)
-                {
-                    Collider collider = c as Collider;
-                    if (collider != null && collider.enabled)
-                    {
-                        colliders.Add(collider);
-                        bounds.Add(collider.bounds);
-                    }
-                }
+            }
+            if (!anyTrigger && touching.Count == 0)
+            {
+                return;
+            }
+            foreach (Collider collider in colliders)
+            {
+                bounds.Add(collider.bounds);
             }
 
             HashSet<long> now = new HashSet<long>();
