@@ -277,7 +277,7 @@ namespace Example
             lines.spawnPoint = Child(root.transform, "TutorialSpawn").transform;
             Transform targets = Child(root.transform, "TutorialTargets").transform;
             lines.targetArray = Array(3, i => WorldScene.NewTarget(targets, "TutorialTarget" + i, new Vector3(0f, 1.5f, 25f + i * 10f), new Vector3(3f, 3f, 3f), 20f, true));
-            GameObject indicator = Child(targets, "TargetIndicator");
+            GameObject indicator = Child(targets, "TargetIndicator", lines.targetArray[0].transform.localPosition);
             indicator.AddComponent<SpriteRenderer>().sprite = Blank("indicator");
             lines.targetIndicator = indicator.transform;
             lines.skipButton = ui.tutorialPanel.skipTutorialButton.gameObject;

@@ -149,7 +149,7 @@ namespace Example
         {
             TutorialPanel panel = PanelObject<TutorialPanel>(parent, "TutorialPanel", Panel.Type.Tutorial);
             panel.skipTutorialButton = Button(panel.transform, "skipTutorialButton", false);
-            panel.tutorialEatText = Text(panel.transform, "tutorialEatText", "Eat the highlighted objects!", false);
+            panel.tutorialEatText = Text(panel.transform, "tutorialEatText", "Eat the highlighted objects!");
             panel.controlsAnimationCanvasGroup = Ui<CanvasGroup>(panel.transform, "controlsInfo", false);
             Text(panel.controlsAnimationCanvasGroup.transform, "controlsText", "Touch and drag to steer");
             panel.controlsAnimationCanvasGroupWeb = Ui<CanvasGroup>(panel.transform, "controlsInfoWeb", false);
