@@ -196,6 +196,7 @@ namespace UnityEngine
 
         private static Dictionary<string, string> values;
         private static string loadedFrom;
+        private static bool fetchAtSessionStart;
 
         private static Dictionary<string, string> Values
         {
@@ -221,6 +222,17 @@ namespace UnityEngine
         {
             values = null;
             Updated = null;
+            fetchAtSessionStart = true;
+        }
+
+        /// <summary>The fetch a new run makes at its session start: on its first frame, raises Updated once.</summary>
+        internal static void FetchAtSessionStart()
+        {
+            if (fetchAtSessionStart)
+            {
+                fetchAtSessionStart = false;
+                ForceUpdate();
+            }
         }
 
         public static bool HasKey(string key)
