@@ -14,7 +14,9 @@ public class OfferSkinPanel : Panel
     {
         watchButton.onClick.AddListener(() =>
         {
-            // The empty panel replaces this one while the ad plays.
+            // The empty panel replaces this one while the ad plays, so the result returns to the
+            // time-out panel.
+            UIManager.Instance.ReturnToPreviousPanel();
             UIManager.Instance.ShowPanel(Panel.Type.Empty);
             AdsManager.Instance.showRewardVideo("offerSkin");
             AnalyticUtility.SendEvent("UI_Button_OfferSkin_Watch", AnalyticPlatform.Firebase);
@@ -34,12 +36,7 @@ public class OfferSkinPanel : Panel
 
     private void OnEnable()
     {
-        // Coming back from the empty panel that covered the video keeps the skin that was offered,
-        // so the reward unlocks that one.
-        if (UIManager.Instance.GetLastPanelType() != Panel.Type.Empty || !GameManager.Instance.lastOfferSkin)
-        {
-            GameManager.Instance.lastOfferSkin = SaveManager.Instance.GetRandomLockedSkinController();
-        }
+        GameManager.Instance.lastOfferSkin = SaveManager.Instance.GetRandomLockedSkinController();
 
         if (GameManager.Instance.lastOfferSkin)
         {
