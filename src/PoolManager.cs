@@ -43,9 +43,7 @@ public class PoolManager : MonoBehaviour
 
                 for (int j = 0; j < pool.size; j++)
                 {
-                    GameObject pooledObject = Instantiate(pool.prefab, container.transform);
-                    pooledObject.SetActive(false);
-                    inactiveObjectDictionary[pool.name].Add(pooledObject);
+                    inactiveObjectDictionary[pool.name].Add(NewPooledObject(pool));
                 }
             }
         }
@@ -53,6 +51,17 @@ public class PoolManager : MonoBehaviour
         {
             Destroy(gameObject);
         }
+    }
+
+    /// <summary>
+    /// A new copy is made in the pool's container, so it wakes up there even when it is handed to a
+    /// parent that is not active yet.
+    /// </summary>
+    private GameObject NewPooledObject(Pool pool)
+    {
+        GameObject pooledObject = Instantiate(pool.prefab, containerDictionary[pool.name]);
+        pooledObject.SetActive(false);
+        return pooledObject;
     }
 
     public GameObject Spawn(string poolName)
@@ -76,15 +85,13 @@ public class PoolManager : MonoBehaviour
         GameObject spawnedObject = TakeInactiveObject(poolName);
         if (spawnedObject == null)
         {
-            spawnedObject = Instantiate(pool.prefab, parent);
+            spawnedObject = NewPooledObject(pool);
         }
-        else
-        {
-            spawnedObject.transform.SetParent(parent, false);
-            spawnedObject.transform.localPosition = pool.prefab.transform.localPosition;
-            spawnedObject.transform.localRotation = pool.prefab.transform.localRotation;
-            spawnedObject.transform.localScale = pool.prefab.transform.localScale;
-        }
+
+        spawnedObject.transform.SetParent(parent, false);
+        spawnedObject.transform.localPosition = pool.prefab.transform.localPosition;
+        spawnedObject.transform.localRotation = pool.prefab.transform.localRotation;
+        spawnedObject.transform.localScale = pool.prefab.transform.localScale;
 
         spawnedObject.SetActive(true);
         return spawnedObject;
@@ -102,15 +109,13 @@ public class PoolManager : MonoBehaviour
         GameObject spawnedObject = TakeInactiveObject(poolName);
         if (spawnedObject == null)
         {
-            spawnedObject = Instantiate(pool.prefab, position, rotation, parent);
+            spawnedObject = NewPooledObject(pool);
         }
-        else
-        {
-            spawnedObject.transform.SetParent(parent, false);
-            spawnedObject.transform.localScale = pool.prefab.transform.localScale;
-            spawnedObject.transform.position = position;
-            spawnedObject.transform.rotation = rotation;
-        }
+
+        spawnedObject.transform.SetParent(parent, false);
+        spawnedObject.transform.localScale = pool.prefab.transform.localScale;
+        spawnedObject.transform.position = position;
+        spawnedObject.transform.rotation = rotation;
 
         spawnedObject.SetActive(true);
         return spawnedObject;
