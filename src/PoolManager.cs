@@ -76,15 +76,13 @@ public class PoolManager : MonoBehaviour
         GameObject spawnedObject = TakeInactiveObject(poolName);
         if (spawnedObject == null)
         {
-            spawnedObject = Instantiate(pool.prefab, parent);
+            spawnedObject = NewPooledObject(poolName);
         }
-        else
-        {
-            spawnedObject.transform.SetParent(parent, false);
-            spawnedObject.transform.localPosition = pool.prefab.transform.localPosition;
-            spawnedObject.transform.localRotation = pool.prefab.transform.localRotation;
-            spawnedObject.transform.localScale = pool.prefab.transform.localScale;
-        }
+
+        spawnedObject.transform.SetParent(parent, false);
+        spawnedObject.transform.localPosition = pool.prefab.transform.localPosition;
+        spawnedObject.transform.localRotation = pool.prefab.transform.localRotation;
+        spawnedObject.transform.localScale = pool.prefab.transform.localScale;
 
         spawnedObject.SetActive(true);
         return spawnedObject;
@@ -102,15 +100,13 @@ public class PoolManager : MonoBehaviour
         GameObject spawnedObject = TakeInactiveObject(poolName);
         if (spawnedObject == null)
         {
-            spawnedObject = Instantiate(pool.prefab, position, rotation, parent);
+            spawnedObject = NewPooledObject(poolName);
         }
-        else
-        {
-            spawnedObject.transform.SetParent(parent, false);
-            spawnedObject.transform.localScale = pool.prefab.transform.localScale;
-            spawnedObject.transform.position = position;
-            spawnedObject.transform.rotation = rotation;
-        }
+
+        spawnedObject.transform.SetParent(parent, false);
+        spawnedObject.transform.localScale = pool.prefab.transform.localScale;
+        spawnedObject.transform.position = position;
+        spawnedObject.transform.rotation = rotation;
 
         spawnedObject.SetActive(true);
         return spawnedObject;
@@ -137,6 +133,17 @@ public class PoolManager : MonoBehaviour
         {
             inactiveObjects.Add(pooledObject);
         }
+    }
+
+    /// <summary>
+    /// A new copy made in the pool's container, as the preloaded ones are, so it has had its Awake
+    /// before it is handed out, even under an inactive parent.
+    /// </summary>
+    private GameObject NewPooledObject(string poolName)
+    {
+        GameObject pooledObject = Instantiate(poolDictionary[poolName].prefab, containerDictionary[poolName]);
+        pooledObject.SetActive(false);
+        return pooledObject;
     }
 
     private GameObject TakeInactiveObject(string poolName)
