@@ -208,6 +208,19 @@ namespace Example
             }
         }
 
+        /// <summary>Not shrunk to nothing between the object and the panel.</summary>
+        private static bool Shown(Transform t, Transform panel)
+        {
+            for (; t != null && t != panel; t = t.parent)
+            {
+                if (t.localScale.x == 0f || t.localScale.y == 0f)
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
         /// <summary>The top panel and its visible texts.</summary>
         public static string Screen()
         {
@@ -219,7 +232,7 @@ namespace Example
             {
                 foreach (TMP_Text text in panel.GetComponentsInChildren<TMP_Text>())
                 {
-                    if (text.enabled && text.text.Length > 0)
+                    if (text.enabled && text.text.Length > 0 && text.color.a > 0f && Shown(text.transform, panel.transform))
                     {
                         result.Append(" | ").Append(text.name).Append(": ").Append(text.text.Replace("\n", " "));
                     }

@@ -49,7 +49,7 @@ namespace UnityEngine
         {
             protected override System.Collections.Generic.List<MemberInfo> GetSerializableMembers(Type objectType)
             {
-                return Cloner.SerializedFields(objectType).Reverse().Cast<MemberInfo>().ToList();
+                return Cloner.SerializedFields(objectType).Cast<MemberInfo>().ToList();
             }
 
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
