@@ -118,9 +118,10 @@ namespace Game.Tests
                     default: s.youtubeSubscribed = true; break;
                 }
             });
-            Assert.Equal("[screen] SkinUnlock | infoText: Unlocked: " + Game.skinsList.Find(x => x.UUID == uuid).description, Screen());
+            Do("wait 1");
+            Assert.Equal("[screen] SkinUnlock | infoText: Unlocked: " + Game.skinsList.Find(x => x.UUID == uuid).description + " | [okButton]", Screen());
             Assert.False(SaveManager.Instance.GetSkinIsLocked(uuid));
-            Do("wait 1", "click okButton");
+            Do("click okButton");
             Assert.Equal(Panel.Type.Main, Top);
         }
 
