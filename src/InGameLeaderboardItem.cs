@@ -41,17 +41,8 @@ public class InGameLeaderboardItem : MonoBehaviour
         playerIndicator.SetActive(snake.pController != null);
 
         int index = GameManager.Instance.listedIds.IndexOf(snake.id);
-        if (index < 0 || snake.isDead || IsReplaced())
-        {
-            bar.SetActive(false);
-            return;
-        }
-
-        bar.SetActive(true);
-        SetParent(index);
-        rankText.text = (index + 1).ToString();
-        nameText.text = GameManager.Instance.listedNames[index];
-        scoreText.text = GameManager.Instance.scoreStringList[index];
+        Show(index, index < 0 ? null : GameManager.Instance.listedNames[index],
+            index < 0 ? null : GameManager.Instance.scoreStringList[index]);
     }
 
     /// <summary>
@@ -60,7 +51,11 @@ public class InGameLeaderboardItem : MonoBehaviour
     /// </summary>
     public void SetParentToIdleLeaderboard()
     {
-        int index = GameManager.Instance.snakeList.IndexOf(snake);
+        Show(GameManager.Instance.snakeList.IndexOf(snake), snake.snakeName, snake.score.ToString());
+    }
+
+    private void Show(int index, string snakeName, string scoreString)
+    {
         if (index < 0 || snake.isDead || IsReplaced())
         {
             bar.SetActive(false);
@@ -70,8 +65,8 @@ public class InGameLeaderboardItem : MonoBehaviour
         bar.SetActive(true);
         SetParent(index);
         rankText.text = (index + 1).ToString();
-        nameText.text = snake.snakeName;
-        scoreText.text = snake.score.ToString();
+        nameText.text = snakeName;
+        scoreText.text = scoreString;
     }
 
     private void SetParent(int slotIndex)

@@ -64,6 +64,20 @@ public class PoolManager : MonoBehaviour
         return pooledObject;
     }
 
+    /// <summary>
+    /// A pooled object of that pool, or a new copy when none is left; null for an unknown pool.
+    /// </summary>
+    private GameObject Take(string poolName, out Pool pool)
+    {
+        if (!poolDictionary.TryGetValue(poolName, out pool))
+        {
+            Debug.LogWarning("PoolManager: no pool named " + poolName);
+            return null;
+        }
+
+        return TakeInactiveObject(poolName) ?? NewPooledObject(pool);
+    }
+
     public GameObject Spawn(string poolName)
     {
         return Spawn(poolName, null);
@@ -76,16 +90,10 @@ public class PoolManager : MonoBehaviour
     public GameObject Spawn(string poolName, Transform parent)
     {
         Pool pool;
-        if (!poolDictionary.TryGetValue(poolName, out pool))
-        {
-            Debug.LogWarning("PoolManager: no pool named " + poolName);
-            return null;
-        }
-
-        GameObject spawnedObject = TakeInactiveObject(poolName);
+        GameObject spawnedObject = Take(poolName, out pool);
         if (spawnedObject == null)
         {
-            spawnedObject = NewPooledObject(pool);
+            return null;
         }
 
         spawnedObject.transform.SetParent(parent, false);
@@ -100,16 +108,10 @@ public class PoolManager : MonoBehaviour
     public GameObject Spawn(string poolName, Vector3 position, Quaternion rotation, Transform parent)
     {
         Pool pool;
-        if (!poolDictionary.TryGetValue(poolName, out pool))
-        {
-            Debug.LogWarning("PoolManager: no pool named " + poolName);
-            return null;
-        }
-
-        GameObject spawnedObject = TakeInactiveObject(poolName);
+        GameObject spawnedObject = Take(poolName, out pool);
         if (spawnedObject == null)
         {
-            spawnedObject = NewPooledObject(pool);
+            return null;
         }
 
         spawnedObject.transform.SetParent(parent, false);
