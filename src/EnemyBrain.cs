@@ -3,13 +3,14 @@ using UnityEngine;
 
 /// <summary>
 /// An AI snake's mind: it steers to the nearest uneaten targets of the arena (sometimes a chain of
-/// several close ones), and keeps its score in step with the player's as StartGame planned it. In
-/// the round whose index is its failLevelId it trails: it never gets above the player's score
-/// times its loser factor, above any other rival still playing, or more than the round's
-/// limitScoreForLoserAI above its starting score, so it ranks last and is eliminated. Otherwise it
-/// aims at the player's score times its winner factor, or its better factor when it is flagged
-/// better for the round (and in head-to-head duels): every AIRandomScoreInterval share of the
-/// round time it gains an AIRandomScore share of what it lacks.
+/// several close ones), and keeps its score in step with the player's as StartGame planned it: its
+/// planned score is its score at the round's start plus the player's gain since then times a role
+/// factor. Flagged better for the round (and in head-to-head duels) it gains by its better factor
+/// and leads; in the round whose index is its failLevelId it gains by its loser factor, never more
+/// than the round's limitScoreForLoserAI, and stays under every other rival still playing, so it
+/// ranks last and is eliminated; otherwise it gains by one over its winner factor and trails the
+/// player. Every AIRandomScoreInterval share of the round time it gains an AIRandomScore share of
+/// what it lacks of the plan, and what it eats counts only up to the plan.
 /// </summary>
 public class EnemyBrain : MonoBehaviour
 {
@@ -35,6 +36,7 @@ public class EnemyBrain : MonoBehaviour
     private float scoreTimer;
     private float rotationSpeedFactor;
     private int roundStartScore;
+    private int playerRoundStartScore;
     private bool isRoundPrepared;
 
     void Awake()
@@ -83,16 +85,18 @@ public class EnemyBrain : MonoBehaviour
 
     private void PrepareRound()
     {
+        roundStartScore = snake.score;
+        playerRoundStartScore = GameManager.Instance.player.score;
+        isRoundPrepared = true;
         if (IsLoser())
         {
-            // A score carried from earlier rounds is brought under the loser's cap.
-            snake.score = Mathf.Max(0, Mathf.Min(snake.score, GetLoserScoreCap()));
+            // A score carried from earlier rounds is brought under the other rivals'.
+            snake.score = Mathf.Max(0, Mathf.Min(snake.score, GetPlannedScore()));
             snake.UpdateScoreText();
+            roundStartScore = snake.score;
         }
 
-        roundStartScore = snake.score;
         scoreTimer = NextScoreInterval();
-        isRoundPrepared = true;
     }
 
     private float NextScoreInterval()
@@ -125,10 +129,15 @@ public class EnemyBrain : MonoBehaviour
                (isSecondBetter && settings[round] == GameManager.BetterAISetting.DOUBLE);
     }
 
-    private int GetLoserScoreCap()
+    private int GetPlannedScore()
     {
         GameManager gameManager = GameManager.Instance;
-        float cap = gameManager.player.score * loserAIScoreFactor;
+        float factor = IsLoser() ? loserAIScoreFactor : IsBetter() ? betterAIScoreFactor : 1f / winnerAIScoreFactor;
+        float planned = roundStartScore + (gameManager.player.score - playerRoundStartScore) * factor;
+        if (!IsLoser())
+        {
+            return (int) planned;
+        }
 
         float limit = gameManager.GetCurrentLevel().limitScoreForLoserAI;
         if (gameManager.gameType == GameManager.GameType.CLASSIC && gameManager.currentLevelCount >= 1 &&
@@ -137,9 +146,9 @@ public class EnemyBrain : MonoBehaviour
             limit = gameManager.gameConfig.levelConfigList[gameManager.currentLevelCount - 1].limitScoreForLoserAI;
         }
 
-        if (limit > 0f && isRoundPrepared)
+        if (limit > 0f)
         {
-            cap = Mathf.Min(cap, roundStartScore + limit);
+            planned = Mathf.Min(planned, roundStartScore + limit);
         }
 
         List<Snake> snakeList = gameManager.snakeList;
@@ -148,39 +157,39 @@ public class EnemyBrain : MonoBehaviour
             Snake other = snakeList[i];
             if (other != snake && other.enemyBrain != null && !other.isDead && !other.enemyBrain.IsLoser())
             {
-                cap = Mathf.Min(cap, other.score - 1);
+                planned = Mathf.Min(planned, other.score - 1);
             }
         }
 
-        return (int) cap;
+        return (int) planned;
     }
 
     /// <summary>
-    /// The score an eaten object may add: all of it, except for a loser, which stops at its cap.
+    /// The score an eaten object may add during a round: what the snake lacks of its planned score.
     /// </summary>
     public int LimitScoreGain(int gain)
     {
-        if (GameManager.Instance.gameState != GameManager.GameState.GAME || !IsLoser())
+        if (GameManager.Instance.gameState != GameManager.GameState.GAME)
         {
             return gain;
         }
 
-        return Mathf.Clamp(GetLoserScoreCap() - snake.score, 0, gain);
+        if (!isRoundPrepared)
+        {
+            PrepareRound();
+        }
+
+        return Mathf.Clamp(GetPlannedScore() - snake.score, 0, gain);
     }
 
     private void GainRandomScore()
     {
         GameManager.GameConfigs gameConfig = GameManager.Instance.gameConfig;
         float share = Random.Range(gameConfig.AIRandomScoreMinFactor, gameConfig.AIRandomScoreMaxFactor);
-        float gain;
+        float gain = (GetPlannedScore() - snake.score) * share;
         if (IsLoser())
         {
-            gain = (GetLoserScoreCap() - snake.score) * share * gameConfig.loserAIRandomScoreFactor;
-        }
-        else
-        {
-            float factor = IsBetter() ? betterAIScoreFactor : winnerAIScoreFactor;
-            gain = (GameManager.Instance.player.score * factor - snake.score) * share;
+            gain *= gameConfig.loserAIRandomScoreFactor;
         }
 
         if (gain >= 1f)

@@ -91,7 +91,7 @@ namespace Game.Tests
         [InlineData(false, 0)]
         public void VibrationToggleIsSavedAndRoundEndVibratesOnlyWhenOn(bool on, int vibrations)
         {
-            Menu(new GameConfig { oneLevelModeRoundTime = 5f });
+            Menu(new GameConfig { oneLevelModeRoundTime = 5f }, s => s.skinStatusList.Find(k => k.UUID == "skin-classic").isLocked = false);
             Do("click vibrationToggle", on ? "click vibrationToggle" : "wait 0");
             Assert.Equal(on, Saved.isActiveVibration);
             Restart();
@@ -123,7 +123,7 @@ namespace Game.Tests
         [InlineData("closeButton", false)]
         public void RatePopupShowsOnceAfterTheConfiguredPlaysAndRateOpensTheStorePage(string button, bool rated)
         {
-            Menu(new GameConfig { oneLevelModeRoundTime = 5f, ratePopupShowPlayCount = 2 });
+            Menu(new GameConfig { oneLevelModeRoundTime = 5f, ratePopupShowPlayCount = 2 }, s => s.skinStatusList.Find(k => k.UUID == "skin-classic").isLocked = false);
             PlayClassic();
             Assert.Equal(Panel.Type.TimeOut, Top);
             Do("click menuButton", "wait 1");

@@ -12,30 +12,33 @@ namespace Game.Tests
     public class PlayModesTests : GameTest
     {
         /// <summary>A remote settings file, as the game's own remote config path reads it: short rounds.</summary>
-        private string Remote(int rounds, float roundTime, Action<GameConfig> game = null)
+        private string Remote(int rounds, float roundTime, Action<GameConfig> game = null, Action<AIVersusConfig> versus = null)
         {
             List<GameManager.LevelConfig> list = GameScene.DefaultRounds().Take(rounds).ToList();
             list.ForEach(r => r.roundTime = roundTime);
             GameConfig config = new GameConfig { oneLevelModeRoundTime = roundTime, freeModeRoundTime = roundTime, versusModeRoundTime = roundTime, specialOfferLevelIdList = new List<int>() };
             game?.Invoke(config);
+            AIVersusConfig versusConfig = new AIVersusConfig();
+            versus?.Invoke(versusConfig);
             Directory.CreateDirectory(ProfileDir);
             string path = Path.Combine(ProfileDir, "remote.json");
             File.WriteAllText(path, Newtonsoft.Json.JsonConvert.SerializeObject(new Dictionary<string, string>
             {
                 { GameScene.LevelConfigKey, Helper.Encrypt(JsonUtility.ToJson(new LevelConfigData { levelConfigList = list })) },
-                { GameScene.GameConfigKey, Helper.Encrypt(JsonUtility.ToJson(config)) }
+                { GameScene.GameConfigKey, Helper.Encrypt(JsonUtility.ToJson(config)) },
+                { GameScene.AIVersusConfigKey, Helper.Encrypt(JsonUtility.ToJson(versusConfig)) }
             }));
             return path;
         }
 
         /// <summary>A first launch played through the tutorial and the classic match it starts, then the menu.</summary>
-        private void StartAtMenu(string remote)
+        private void StartAtMenu(string remote, int seed = 1)
         {
-            Start(remote);
+            Start(remote, seed);
             Do("type nameInputField Ana");
             PlayTutorial();
             Assert.True(WaitUntil(() => Top == Panel.Type.TimeOut, 15f));
-            Wait(2f);
+            TimeOutScreen();
             Do("click menuButton");
             Assert.True(WaitUntil(() => Top == Panel.Type.Main, 3f));
         }
@@ -132,10 +135,13 @@ namespace Game.Tests
             NoExceptions();
         }
 
-        [Fact]
-        public void EachRoundEliminatesItsPlannedLoserAndTheLastRoundLeadsToADuel()
+        /// <summary>The duel rival starts 5000 behind (head start) or, unadjusted, 5000 ahead, and gains by its better factor.</summary>
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void EachRoundEliminatesItsPlannedLoserAndTheDuelIsWonOnlyFromBehind(bool headStart)
         {
-            StartAtMenu(Remote(3, 5f));
+            StartAtMenu(Remote(3, 5f, null, v => { v.ASInVsMo = headStart; v.noASMi = v.noASMa = 5000; }));
             AppodealAds.Unity.Api.Appodeal.StandInRewardedVideoLoaded = false;
             Do("click playButton", "click eliminationButton");
             List<Snake> rivals = Game.snakeList.Where(s => s != Game.player).ToList();
@@ -156,12 +162,16 @@ namespace Game.Tests
             Snake rival = Game.snakeList.Single(s => s != Game.player);
             Assert.DoesNotContain(rivals, s => s != rival && s.gameObject.activeInHierarchy);
             Assert.Equal(10000000, rival.enemyBrain.failLevelId);
+            int rivalStart = rival.score, playerStart = Game.player.score;
+            Assert.Equal(playerStart + (headStart ? -5000 : 5000), rivalStart);
             PlayRound();
+            Assert.True(Game.player.score > playerStart);
+            Assert.InRange(rival.score, rivalStart + 1, rivalStart + (Game.player.score - playerStart) * rival.enemyBrain.betterAIScoreFactor);
             string screen = TimeOutScreen();
-            bool won = Game.listedIds[0] == Game.player.id;
-            Assert.Contains("bannerLevelText: LEVEL 4 | completedText: " + (won ? "COMPLETED!" : "FAILED!"), screen);
-            Assert.Contains("versusWinsText: " + (won ? 1 : 0), screen);
-            Assert.Equal(won ? 1 : 0, Saved.totalWinsCount);
+            Assert.Equal(headStart, Game.listedIds[0] == Game.player.id);
+            Assert.Contains("bannerLevelText: LEVEL 4 | completedText: " + (headStart ? "COMPLETED!" : "FAILED!"), screen);
+            Assert.Contains("versusWinsText: " + (headStart ? 1 : 0), screen);
+            Assert.Equal(headStart ? 1 : 0, Saved.totalWinsCount);
             NoExceptions();
         }
 
@@ -194,20 +204,27 @@ namespace Game.Tests
             NoExceptions();
         }
 
-        [Fact]
-        public void ClassicMatchShowsThePlacementAndEveryGapPlaysOffersToStartBigger()
+        /// <summary>Seeds whose classic match draws each better setting: only the flagged better rivals end ahead.</summary>
+        [Theory]
+        [InlineData(1, GameManager.BetterAISetting.NONE, "1st")]
+        [InlineData(3, GameManager.BetterAISetting.SINGLE, "2nd")]
+        [InlineData(2, GameManager.BetterAISetting.DOUBLE, "3rd")]
+        public void ClassicMatchPlacesThePlayerBehindTheBetterRivalsAndEveryGapPlaysOffersToStartBigger(int seed, GameManager.BetterAISetting better, string place)
         {
-            StartAtMenu(Remote(2, 4f, g => g.classicModeStartBiggerGap = 2));
+            StartAtMenu(Remote(2, 4f, g => g.classicModeStartBiggerGap = 2), seed);
+            int wins = Saved.totalWinsInClassicMode;
             Do("click playButton", "click classicButton");
             Assert.Equal(GameManager.GameType.ONE_LEVEL_MODE, Game.gameType);
             Assert.Equal(4, Game.GetCurrentLevelId());
             Assert.Equal(8, Game.snakeList.Count);
+            Assert.Equal(better, Game.betterAISettingsOfLevels[0]);
+            List<Snake> rivals = Game.snakeList.Where(s => s != Game.player).ToList();
             PlayRound();
-            int place = Game.playerPlacement;
-            Assert.Equal(Game.listedIds.IndexOf(Game.player.id) + 1, place);
-            string[] names = { "1st", "2nd", "3rd" };
-            Assert.Contains("bannerLevelText: " + (place <= 3 ? names[place - 1] : place + "th") + " | completedText: PLACE!", TimeOutScreen());
-            Assert.Equal(place == 1 ? 1 : 0, Saved.totalWinsInClassicMode);
+            Assert.Equal(1 + (int)better, Game.playerPlacement);
+            Assert.Equal(Game.listedIds.IndexOf(Game.player.id) + 1, Game.playerPlacement);
+            Assert.All(rivals.Where(s => s.score >= Game.player.score), s => Assert.True(s.enemyBrain.isFirstBetter || s.enemyBrain.isSecondBetter));
+            Assert.Contains("bannerLevelText: " + place + " | completedText: PLACE!", TimeOutScreen());
+            Assert.Equal(wins + (better == GameManager.BetterAISetting.NONE ? 1 : 0), Saved.totalWinsInClassicMode);
             Assert.Equal(2, Saved.playCountForClassic);
 
             Do("click menuButton");

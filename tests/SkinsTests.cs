@@ -130,7 +130,7 @@ namespace Game.Tests
         [InlineData("closeButton", true, false)]
         public void SpecialOfferGivesARandomLockedSkinForAVideo(string button, bool watchToEnd, bool unlocked)
         {
-            Menu(new GameConfig { oneLevelModeRoundTime = 5f }, s => s.playCountForClassic = 2);
+            Menu(new GameConfig { oneLevelModeRoundTime = 5f }, s => { s.playCountForClassic = 2; s.skinStatusList.Find(k => k.UUID == "skin-classic").isLocked = false; });
             PlayClassic();
             Assert.Equal(Panel.Type.OfferSkin, Top);
             string offered = Game.lastOfferSkin.UUID;
