@@ -10,7 +10,7 @@ using UnityEngine;
 /// than the round's limitScoreForLoserAI, and stays under every other rival still playing, so it
 /// ranks last and is eliminated; otherwise it gains by one over its winner factor and trails the
 /// player. Every AIRandomScoreInterval share of the round time it gains an AIRandomScore share of
-/// what it lacks of the plan, and what it eats counts only up to the plan.
+/// what it lacks of the plan; what it eats counts only up to the plan, unless it is flagged better.
 /// </summary>
 public class EnemyBrain : MonoBehaviour
 {
@@ -165,11 +165,14 @@ public class EnemyBrain : MonoBehaviour
     }
 
     /// <summary>
-    /// The score an eaten object may add during a round: what the snake lacks of its planned score.
+    /// The score an eaten object may add during a round: all of it for a rival flagged better than
+    /// the player this round, else (and in a duel, where the rival's head start counts) what the
+    /// snake lacks of its planned score.
     /// </summary>
     public int LimitScoreGain(int gain)
     {
-        if (GameManager.Instance.gameState != GameManager.GameState.GAME)
+        if (GameManager.Instance.gameState != GameManager.GameState.GAME ||
+            (IsBetter() && !GameManager.Instance.IsVersusMode()))
         {
             return gain;
         }
