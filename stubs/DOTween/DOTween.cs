@@ -32,37 +32,15 @@ namespace DG.Tweening
             return new ValueTweener<float>(null, getter, setter, endValue, duration, (a, b, t) => a + (b - a) * t, (a, b) => a + b);
         }
 
-        public static Tweener To(Func<Vector3> getter, Action<Vector3> setter, Vector3 endValue, float duration)
-        {
-            return new ValueTweener<Vector3>(null, getter, setter, endValue, duration, Vector3.LerpUnclamped, (a, b) => a + b);
-        }
-
-        /// <summary>Kills the running tweens whose target is the given object; returns how many.</summary>
-        public static int Kill(object target, bool complete = false)
-        {
-            int count = 0;
-            foreach (Tween t in tweens.ToArray())
-            {
-                if (t.active && t.parent == null && Equals(t.target, target))
-                {
-                    t.Kill(complete);
-                    count++;
-                }
-            }
-            return count;
-        }
-
         /// <summary>Called by the frame driver after Update and the coroutines, with the frame's scaled
         /// and unscaled times. Tweens made during the tick start on the next one.</summary>
         internal static void ManualTick(float deltaTime, float unscaledDeltaTime)
         {
             // New zero-length tweens (DOFade(0, 0)) are settings made at once: they go first, so a
             // sequence made just before them starts from the values they set.
-            List<Tween> order = tweens.Where(IsInstant).ToList();
-            order.AddRange(tweens.Where(t => !order.Contains(t)));
-            foreach (Tween t in order)
+            foreach (Tween t in tweens.OrderBy(t => IsInstant(t) ? 0 : 1).ToList())
             {
-                if (!t.active || t.parent != null || t.paused)
+                if (!t.active || t.parent != null)
                 {
                     continue;
                 }

@@ -40,46 +40,9 @@ namespace DG.Tweening
             return t;
         }
 
-        /// <summary>true runs on unscaled time.</summary>
-        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween
-        {
-            t.isIndependentUpdate = isIndependentUpdate;
-            return t;
-        }
-
-        public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion = true) where T : Tween
-        {
-            t.autoKill = autoKillOnCompletion;
-            return t;
-        }
-
-        public static T SetTarget<T>(this T t, object target) where T : Tween
-        {
-            t.target = target;
-            return t;
-        }
-
-        public static T OnStart<T>(this T t, TweenCallback action) where T : Tween
-        {
-            t.onStart = action;
-            return t;
-        }
-
-        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween
-        {
-            t.onUpdate = action;
-            return t;
-        }
-
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
         {
             t.onComplete = action;
-            return t;
-        }
-
-        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween
-        {
-            t.onKill = action;
             return t;
         }
     }
@@ -98,29 +61,6 @@ namespace DG.Tweening
         {
             t?.Kill(complete);
         }
-
-        public static void Complete(this Tween t)
-        {
-            t?.Complete();
-        }
-
-        public static T Pause<T>(this T t) where T : Tween
-        {
-            if (t != null)
-            {
-                t.paused = true;
-            }
-            return t;
-        }
-
-        public static T Play<T>(this T t) where T : Tween
-        {
-            if (t != null)
-            {
-                t.paused = false;
-            }
-            return t;
-        }
     }
 
     public static class ShortcutExtensions
@@ -135,12 +75,12 @@ namespace DG.Tweening
             return new ValueTweener<Vector3>(target, get, set, end, duration, Vector3.LerpUnclamped, (a, b) => a + b);
         }
 
-        private static Tweener Angles(object target, Func<Vector3> get, Action<Vector3> set, Vector3 end, float duration, RotateMode mode)
+        /// <summary>Each angle takes the shortest way (RotateMode.Fast).</summary>
+        private static Tweener Angles(object target, Func<Vector3> get, Action<Vector3> set, Vector3 end, float duration)
         {
             Func<Vector3, Vector3, Vector3> shortest = (from, to) => from + new Vector3(
                 Mathf.DeltaAngle(from.x, to.x), Mathf.DeltaAngle(from.y, to.y), Mathf.DeltaAngle(from.z, to.z));
-            return new ValueTweener<Vector3>(target, get, set, end, duration, Vector3.LerpUnclamped, (a, b) => a + b,
-                mode == RotateMode.Fast ? shortest : null);
+            return new ValueTweener<Vector3>(target, get, set, end, duration, Vector3.LerpUnclamped, (a, b) => a + b, shortest);
         }
 
         // ----- Transform -----
@@ -150,49 +90,14 @@ namespace DG.Tweening
             return Vector(t, () => t.position, v => t.position = v, endValue, duration);
         }
 
-        public static Tweener DOMoveX(this Transform t, float endValue, float duration)
-        {
-            return Float(t, () => t.position.x, x => { Vector3 p = t.position; p.x = x; t.position = p; }, endValue, duration);
-        }
-
-        public static Tweener DOMoveY(this Transform t, float endValue, float duration)
-        {
-            return Float(t, () => t.position.y, y => { Vector3 p = t.position; p.y = y; t.position = p; }, endValue, duration);
-        }
-
-        public static Tweener DOMoveZ(this Transform t, float endValue, float duration)
-        {
-            return Float(t, () => t.position.z, z => { Vector3 p = t.position; p.z = z; t.position = p; }, endValue, duration);
-        }
-
-        public static Tweener DOLocalMove(this Transform t, Vector3 endValue, float duration)
-        {
-            return Vector(t, () => t.localPosition, v => t.localPosition = v, endValue, duration);
-        }
-
-        public static Tweener DOLocalMoveX(this Transform t, float endValue, float duration)
-        {
-            return Float(t, () => t.localPosition.x, x => { Vector3 p = t.localPosition; p.x = x; t.localPosition = p; }, endValue, duration);
-        }
-
         public static Tweener DOLocalMoveY(this Transform t, float endValue, float duration)
         {
             return Float(t, () => t.localPosition.y, y => { Vector3 p = t.localPosition; p.y = y; t.localPosition = p; }, endValue, duration);
         }
 
-        public static Tweener DOLocalMoveZ(this Transform t, float endValue, float duration)
-        {
-            return Float(t, () => t.localPosition.z, z => { Vector3 p = t.localPosition; p.z = z; t.localPosition = p; }, endValue, duration);
-        }
-
-        public static Tweener DORotate(this Transform t, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
-        {
-            return Angles(t, () => t.eulerAngles, v => t.eulerAngles = v, endValue, duration, mode);
-        }
-
         public static Tweener DOLocalRotate(this Transform t, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
         {
-            return Angles(t, () => t.localEulerAngles, v => t.localEulerAngles = v, endValue, duration, mode);
+            return Angles(t, () => t.localEulerAngles, v => t.localEulerAngles = v, endValue, duration);
         }
 
         public static Tweener DOScale(this Transform t, Vector3 endValue, float duration)
@@ -230,21 +135,9 @@ namespace DG.Tweening
             return Float(g, () => g.color.a, a => { Color c = g.color; c.a = a; g.color = c; }, endValue, duration);
         }
 
-        public static Tweener DOColor(this Graphic g, Color endValue, float duration)
-        {
-            return new ValueTweener<Color>(g, () => g.color, c => g.color = c, endValue, duration,
-                (a, b, t) => new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t),
-                (a, b) => new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a));
-        }
-
         public static Tweener DOFillAmount(this Image image, float endValue, float duration)
         {
             return Float(image, () => image.fillAmount, f => image.fillAmount = f, Mathf.Clamp01(endValue), duration);
-        }
-
-        public static Tweener DOFade(this CanvasGroup group, float endValue, float duration)
-        {
-            return Float(group, () => group.alpha, a => group.alpha = a, endValue, duration);
         }
     }
 }

@@ -81,20 +81,6 @@ namespace DG.Tweening
             return this;
         }
 
-        public Sequence PrependInterval(float interval)
-        {
-            if (CanAdd())
-            {
-                foreach (Item item in items)
-                {
-                    item.start += interval;
-                }
-                minDuration += interval;
-                lastTweenStart += interval;
-            }
-            return this;
-        }
-
         private bool CanAdd()
         {
             if (active && !ticked && parent == null)

@@ -14,14 +14,12 @@ namespace DG.Tweening
         internal LoopType loopType = LoopType.Restart;
         internal Ease ease;
         internal bool isIndependentUpdate;
-        internal bool autoKill = true;
         internal bool isRelative;
         internal object target;
-        internal TweenCallback onStart, onUpdate, onComplete, onKill;
+        internal TweenCallback onComplete;
 
         internal Sequence parent;
         internal bool active = true;
-        internal bool paused;
         internal bool ticked;
         internal bool started;
         internal bool completed;
@@ -83,11 +81,6 @@ namespace DG.Tweening
             {
                 started = true;
                 Startup();
-                Call(onStart);
-                if (!active)
-                {
-                    return;
-                }
             }
             float local = time - delay;
             float one = Duration;
@@ -96,7 +89,6 @@ namespace DG.Tweening
             int loop = end ? loops - 1 : one > 0f ? (int)(local / one) : 0;
             float timeInLoop = end ? one : Math.Max(0f, local - loop * one);
             Apply(loop, timeInLoop);
-            Call(onUpdate);
             if (end && !completed && active)
             {
                 completed = true;
@@ -109,7 +101,7 @@ namespace DG.Tweening
             ticked = true;
             elapsed += isIndependentUpdate ? unscaledDeltaTime : deltaTime;
             Goto(elapsed);
-            if (active && completed && autoKill)
+            if (active && completed)
             {
                 Die();
             }
@@ -124,7 +116,7 @@ namespace DG.Tweening
             }
             elapsed = delay + FullDuration;
             Goto(elapsed);
-            if (active && completed && autoKill)
+            if (active && completed)
             {
                 Die();
             }
@@ -151,7 +143,6 @@ namespace DG.Tweening
             }
             active = false;
             OnDie();
-            Call(onKill);
         }
 
         internal virtual void OnDie()
@@ -226,10 +217,6 @@ namespace DG.Tweening
                 t = 1f - t;
             }
             float e = EaseCurve.Evaluate(ease, t);
-            if (loopType == LoopType.Incremental)
-            {
-                e += loop;
-            }
             setter(e == 1f ? to : e == 0f ? from : lerp(from, to, e));
         }
     }
