@@ -289,11 +289,6 @@ namespace UnityEngine
         {
             Engine.ScheduleInvoke(this, methodName, time);
         }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
     }
 
     public class YieldInstruction

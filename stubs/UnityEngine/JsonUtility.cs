@@ -40,11 +40,6 @@ namespace UnityEngine
             return string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject(json, type, settings);
         }
 
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            JsonConvert.PopulateObject(json, objectToOverwrite, settings);
-        }
-
         private sealed class UnityFieldResolver : DefaultContractResolver
         {
             protected override System.Collections.Generic.List<MemberInfo> GetSerializableMembers(Type objectType)

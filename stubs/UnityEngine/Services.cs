@@ -91,11 +91,6 @@ namespace UnityEngine
             Remove(key);
         }
 
-        public static void DeleteAll()
-        {
-            store = new Store();
-        }
-
         private static void Remove(string key)
         {
             Data.ints.Remove(key);
@@ -119,8 +114,6 @@ namespace UnityEngine
         public static string version { get { return Device.Version; } }
         public static string unityVersion { get { return "stand-in"; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return true; } }
         public static NetworkReachability internetReachability { get { return Device.Reachability; } }
 
         /// <summary>No browser here: the address is logged.</summary>
@@ -139,7 +132,6 @@ namespace UnityEngine
     {
         public static int width { get { return Device.ScreenWidth; } }
         public static int height { get { return Device.ScreenHeight; } }
-        public static float dpi { get { return 420f; } }
         public static Rect safeArea { get { return Device.SafeArea ?? new Rect(0f, 0f, Device.ScreenWidth, Device.ScreenHeight); } }
     }
 
@@ -256,12 +248,6 @@ namespace UnityEngine
         {
             float v;
             return float.TryParse(GetString(key), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out v) ? v : defaultValue;
-        }
-
-        public static bool GetBool(string key, bool defaultValue = false)
-        {
-            bool v;
-            return bool.TryParse(GetString(key), out v) ? v : defaultValue;
         }
 
         /// <summary>Reads the file again and raises Updated, as a fetch from the server would.</summary>

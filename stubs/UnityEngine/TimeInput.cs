@@ -10,7 +10,6 @@ namespace UnityEngine
         private static float frameDelta;
         private static float unscaledFrameDelta;
         internal static bool inFixedStep;
-        private static float levelLoadTime;
 
         public static float timeScale = 1f;
         public static float fixedDeltaTime = Engine.FixedStep;
@@ -19,8 +18,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get { return unscaledFrameDelta; } }
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
-        public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
         public static int frameCount { get; private set; }
 
         internal static void BeginFrame(float delta, int frame)
@@ -32,15 +29,10 @@ namespace UnityEngine
             frameCount = frame;
         }
 
-        internal static void SceneLoaded()
-        {
-            levelLoadTime = time;
-        }
-
         internal static void Reset()
         {
             frameDelta = unscaledFrameDelta = 0f;
-            time = unscaledTime = levelLoadTime = 0f;
+            time = unscaledTime = 0f;
             frameCount = 0;
             timeScale = 1f;
             inFixedStep = false;
@@ -68,11 +60,6 @@ namespace UnityEngine
             return Engine.keysDown.Contains(key);
         }
 
-        public static bool GetKey(KeyCode key)
-        {
-            return Engine.keysHeld.Contains(key);
-        }
-
         public static bool GetMouseButton(int button)
         {
             return button == 0 && Engine.mouseHeld;
@@ -81,11 +68,6 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button)
         {
             return button == 0 && Engine.mouseDownThisFrame;
-        }
-
-        public static bool GetMouseButtonUp(int button)
-        {
-            return button == 0 && Engine.mouseUpThisFrame;
         }
 
         public static Vector3 mousePosition
@@ -101,11 +83,6 @@ namespace UnityEngine
             Engine.WriteLog(Convert.ToString(message));
         }
 
-        public static void LogFormat(string format, params object[] args)
-        {
-            Log(string.Format(format, args));
-        }
-
         public static void LogWarning(object message)
         {
             Engine.WriteLog("Warning: " + message);
@@ -119,16 +96,6 @@ namespace UnityEngine
         public static void LogError(object message)
         {
             Engine.WriteLog("Error: " + message);
-        }
-
-        public static void LogErrorFormat(string format, params object[] args)
-        {
-            LogError(string.Format(format, args));
-        }
-
-        public static void LogException(Exception exception)
-        {
-            Engine.WriteLog("Exception: " + exception);
         }
     }
 }

@@ -96,7 +96,6 @@ namespace UnityEngine.EventSystems
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
         public Vector2 pressPosition { get; set; }
-        public int pointerId { get; set; }
     }
 }
 
@@ -106,7 +105,6 @@ namespace UnityEngine
     {
         public float alpha = 1f;
         public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 
     public sealed class Canvas : Behaviour
@@ -121,7 +119,6 @@ namespace UnityEngine.UI
     public class Graphic : UIBehaviour
     {
         [SerializeField] private Color m_Color = Color.white;
-        public bool raycastTarget = true;
 
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
 
@@ -136,7 +133,6 @@ namespace UnityEngine.UI
     {
         public Sprite sprite;
         public float fillAmount = 1f;
-        public bool preserveAspect;
     }
 
     public class Text : MaskableGraphic
@@ -158,11 +154,6 @@ namespace UnityEngine.UI
         {
             get { return targetGraphic as Image ?? GetComponent<Image>(); }
             set { targetGraphic = value; }
-        }
-
-        public bool IsInteractable()
-        {
-            return m_Interactable;
         }
     }
 
