@@ -186,13 +186,6 @@ namespace Example
                 tmpField.onEndEdit.Invoke(text);
                 return;
             }
-            InputField field = FindActive<InputField>(name);
-            if (field != null)
-            {
-                field.text = text;
-                field.onEndEdit.Invoke(text);
-                return;
-            }
             Print("no active input field " + name);
         }
 

@@ -207,31 +207,9 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
-        public class SubmitEvent : UnityEvent<string>
-        {
-        }
-
-        public class OnChangeEvent : UnityEvent<string>
-        {
-        }
-
         [SerializeField] private string m_Text = string.Empty;
-        [NonSerialized] public SubmitEvent onEndEdit = new SubmitEvent();
-        [NonSerialized] public OnChangeEvent onValueChanged = new OnChangeEvent();
 
-        public string text
-        {
-            get { return m_Text; }
-            set
-            {
-                string v = value ?? string.Empty;
-                if (v != m_Text)
-                {
-                    m_Text = v;
-                    onValueChanged.Invoke(v);
-                }
-            }
-        }
+        public string text { get { return m_Text; } set { m_Text = value ?? string.Empty; } }
     }
 }
 
@@ -274,26 +252,9 @@ namespace TMPro
         {
         }
 
-        public class OnChangeEvent : UnityEvent<string>
-        {
-        }
-
         [SerializeField] private string m_Text = string.Empty;
         [NonSerialized] public SubmitEvent onEndEdit = new SubmitEvent();
-        [NonSerialized] public OnChangeEvent onValueChanged = new OnChangeEvent();
 
-        public string text
-        {
-            get { return m_Text; }
-            set
-            {
-                string v = value ?? string.Empty;
-                if (v != m_Text)
-                {
-                    m_Text = v;
-                    onValueChanged.Invoke(v);
-                }
-            }
-        }
+        public string text { get { return m_Text; } set { m_Text = value ?? string.Empty; } }
     }
 }
