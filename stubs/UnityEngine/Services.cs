@@ -188,7 +188,6 @@ namespace UnityEngine
 
         private static Dictionary<string, string> values;
         private static string loadedFrom;
-        private static bool fetchAtSessionStart;
 
         private static Dictionary<string, string> Values
         {
@@ -214,17 +213,8 @@ namespace UnityEngine
         {
             values = null;
             Updated = null;
-            fetchAtSessionStart = true;
-        }
-
-        /// <summary>The fetch a new run makes at its session start: on its first frame, raises Updated once.</summary>
-        internal static void FetchAtSessionStart()
-        {
-            if (fetchAtSessionStart)
-            {
-                fetchAtSessionStart = false;
-                ForceUpdate();
-            }
+            // The fetch a new run makes at its session start raises Updated on the first frame.
+            Engine.NextFrame(ForceUpdate);
         }
 
         public static bool HasKey(string key)
