@@ -164,11 +164,6 @@ namespace UnityEngine
             return (T)Load(path, typeof(T));
         }
 
-        public static Object Load(string path)
-        {
-            return Load(path, typeof(TextAsset));
-        }
-
         public static Object Load(string path, Type type)
         {
             string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".txt");
@@ -228,18 +223,6 @@ namespace UnityEngine
             return Values.TryGetValue(key, out v) ? v : defaultValue;
         }
 
-        public static int GetInt(string key, int defaultValue = 0)
-        {
-            int v;
-            return int.TryParse(GetString(key), out v) ? v : defaultValue;
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            float v;
-            return float.TryParse(GetString(key), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out v) ? v : defaultValue;
-        }
-
         /// <summary>Reads the file again and raises Updated, as a fetch from the server would.</summary>
         public static void ForceUpdate()
         {
@@ -263,11 +246,6 @@ namespace UnityEngine.SceneManagement
     {
         /// <summary>At the end of this frame every object is destroyed and the host's scene loader builds the scene again.</summary>
         public static void LoadScene(int sceneBuildIndex)
-        {
-            Engine.RequestSceneLoad();
-        }
-
-        public static void LoadScene(string sceneName)
         {
             Engine.RequestSceneLoad();
         }

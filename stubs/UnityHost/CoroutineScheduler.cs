@@ -1,5 +1,5 @@
 // Part of the Unity engine stand-in's player loop: runs MonoBehaviour coroutines as the engine does
-// (null, WaitForSeconds in scaled time, WaitForEndOfFrame, WaitUntil/WaitWhile, nested coroutines),
+// (null, WaitForSeconds in scaled time, WaitForEndOfFrame, WaitUntil, nested coroutines),
 // stopping them when their object is deactivated or destroyed.
 using System.Collections;
 using System.Collections.Generic;
@@ -69,22 +69,11 @@ namespace UnityHost
             running.Remove(co);
         }
 
-        internal void ResumeFixed()
-        {
-            foreach (Coroutine co in running.ToArray())
-            {
-                if (!co.finished && co.waitingOn is WaitForFixedUpdate && Alive(co))
-                {
-                    Advance(co);
-                }
-            }
-        }
-
         internal void ResumeAfterUpdate()
         {
             foreach (Coroutine co in running.ToArray())
             {
-                if (co.finished || co.waitingOn is WaitForEndOfFrame || co.waitingOn is WaitForFixedUpdate)
+                if (co.finished || co.waitingOn is WaitForEndOfFrame)
                 {
                     continue;
                 }
@@ -134,10 +123,6 @@ namespace UnityHost
             {
                 return Time.time >= co.resumeTime;
             }
-            if (wait is WaitForSecondsRealtime)
-            {
-                return Time.unscaledTime >= co.resumeTime;
-            }
             if (wait is AsyncOperation)
             {
                 return ((AsyncOperation)wait).isDone;
@@ -168,10 +153,6 @@ namespace UnityHost
             if (current is WaitForSeconds)
             {
                 co.resumeTime = Time.time + ((WaitForSeconds)current).seconds;
-            }
-            else if (current is WaitForSecondsRealtime)
-            {
-                co.resumeTime = Time.unscaledTime + ((WaitForSecondsRealtime)current).seconds;
             }
             else if (current is IEnumerator && !(current is CustomYieldInstruction))
             {
