@@ -120,6 +120,9 @@ namespace Example
                 case "pick":
                     Pick(line.Trim().Substring(4).Trim());
                     break;
+                case "cancel":
+                    SimpleFileBrowser.FileBrowser.Cancel();
+                    break;
                 case "screen":
                     Print(Screen());
                     break;
@@ -160,15 +163,22 @@ namespace Example
             return UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault(c => c.name == name && c.gameObject.activeInHierarchy);
         }
 
+        /// <summary>What a person could tap: on the top panel or popup, or outside every panel (HUD, config debug panel).</summary>
+        private static bool Reachable(Component c)
+        {
+            Panel panel = c.GetComponentInParent<Panel>();
+            return panel == null || panel.panelType == UIManager.Instance.GetTopPanelOrPopupType();
+        }
+
         private static void Click(string name)
         {
-            Button button = UnityEngine.Object.FindObjectsOfType<Button>().LastOrDefault(b => b.name == name && b.interactable && b.isActiveAndEnabled);
+            Button button = UnityEngine.Object.FindObjectsOfType<Button>().LastOrDefault(b => b.name == name && b.interactable && b.isActiveAndEnabled && Reachable(b));
             if (button != null)
             {
                 button.onClick.Invoke();
                 return;
             }
-            Toggle toggle = UnityEngine.Object.FindObjectsOfType<Toggle>().LastOrDefault(b => b.name == name && b.interactable && b.isActiveAndEnabled);
+            Toggle toggle = UnityEngine.Object.FindObjectsOfType<Toggle>().LastOrDefault(b => b.name == name && b.interactable && b.isActiveAndEnabled && Reachable(b));
             if (toggle != null)
             {
                 toggle.isOn = !toggle.isOn;

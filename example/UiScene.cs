@@ -33,7 +33,7 @@ namespace Example
             ui.screenshotPanel = Plain(safeArea, "ScreenshotPanel", Panel.Type.Screenshot, false);
             ui.connectionLostPanel = Plain(safeArea, "ConnectionLostPanel", Panel.Type.ConnectionLost, true);
             ui.lockUIPanel = Plain(safeArea, "LockUIPanel", Panel.Type.LockUI, true);
-            ui.emptyPanel = Plain(safeArea, "EmptyPanel", Panel.Type.Empty, true);
+            ui.emptyPanel = Plain(safeArea, "EmptyPanel", Panel.Type.Empty, false);
 
             FPSCounter fps = Ui<FPSCounter>(canvas.transform, "FPSCounter");
             fps.fpsText = LegacyText(fps.transform, "fpsText");

@@ -14,10 +14,10 @@ public class OfferSkinPanel : Panel
     {
         watchButton.onClick.AddListener(() =>
         {
-            // The empty panel replaces this one while the ad plays, so the result returns to the
-            // time-out panel.
+            // The empty panel replaces this one as a popup over the time-out panel while the ad
+            // plays, so the result returns to the time-out panel as it was left.
             UIManager.Instance.ReturnToPreviousPanel();
-            UIManager.Instance.ShowPanel(Panel.Type.Empty);
+            UIManager.Instance.ShowPanel(Panel.Type.Empty, true);
             AdsManager.Instance.showRewardVideo("offerSkin");
             AnalyticUtility.SendEvent("UI_Button_OfferSkin_Watch", AnalyticPlatform.Firebase);
             AnalyticUtility.LogUI_ButtonEvent("OfferSkin", "Watch");

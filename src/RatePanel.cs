@@ -11,6 +11,7 @@ public class RatePanel : Panel
     {
         rateButton.onClick.AddListener(() =>
         {
+            UIManager.Instance.timeOutPanel.isShowingRatePopup = false;
             GameManager.Instance.RateGame(true);
             AnalyticUtility.SendEvent("UI_Button_RatePopup_Rate", AnalyticPlatform.Firebase);
             AnalyticUtility.LogUI_ButtonEvent("RatePopup", "Rate");
@@ -18,6 +19,7 @@ public class RatePanel : Panel
 
         closeButton.onClick.AddListener(() =>
         {
+            UIManager.Instance.timeOutPanel.isShowingRatePopup = false;
             GameManager.Instance.CloseRatePopup();
             AnalyticUtility.SendEvent("UI_Button_RatePopup_Close", AnalyticPlatform.Firebase);
             AnalyticUtility.LogUI_ButtonEvent("RatePopup", "Close");

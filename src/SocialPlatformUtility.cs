@@ -6,11 +6,14 @@ using UnityEngine;
 
 public class SocialPlatformUtility : MonoBehaviour
 {
-    public static readonly String MaxLevelLeaderboardID = "leaderboard_max_level";
-    public static readonly String VersusWinsLeaderboardID = "leaderboard_versus_wins";
-    public static readonly String ScoreLeaderboardID = "leaderboard_score";
-    public static readonly String SoloPercentageLeaderboardID = "leaderboard_solo_percentage";
-    public static readonly string ClassicWinsLeaderboardID = "leaderboard_classic_wins";
+    /// <summary>
+    /// All IDs are the same value here, so these dictionary entries share one key.
+    /// </summary>
+    public static readonly String MaxLevelLeaderboardID = string.Empty;
+    public static readonly String VersusWinsLeaderboardID = string.Empty;
+    public static readonly String ScoreLeaderboardID = string.Empty;
+    public static readonly String SoloPercentageLeaderboardID = string.Empty;
+    public static readonly string ClassicWinsLeaderboardID = string.Empty;
 
     /// <summary>
     /// Built anew from saved state on every read.

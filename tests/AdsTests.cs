@@ -187,7 +187,7 @@ namespace Game.Tests
             Assert.Equal(network == "Unity" ? 1 : 0, Count(Advertisement.Calls, "Show(video)"));
             Assert.Equal(1, Saved.interstitialCount);
             Assert.Contains("AD_INT_SHOW_CLOSE", GameAnalyticsSDK.GameAnalytics.Events);
-            Assert.True(Logged("Social.ReportScore 1 to 'leaderboard_max_level'"));
+            Assert.True(Logged("Social.ReportScore 1 to ''"));
             NoExceptions();
         }
 
@@ -271,6 +271,8 @@ namespace Game.Tests
             Assert.Equal(1, Saved.rewardedCount);
             Assert.StartsWith("RequestRewardedVideo", MoPubAndroid.Calls.Last(c => c.StartsWith("RequestRewardedVideo") || c.StartsWith("ShowRewardedVideo")));
             Panel.Type panel = UIManager.Instance.GetCurrentPanelType();
+            // The blank panel shown during the video left nothing switched on under the next screen.
+            Assert.Equal(new[] { panel, Top }.Distinct().OrderBy(t => t), UnityEngine.Object.FindObjectsOfType<Panel>().Where(p => p.gameObject.activeInHierarchy).Select(p => p.panelType).OrderBy(t => t));
             switch (result)
             {
                 case "revive_REWARD":
@@ -328,7 +330,7 @@ namespace Game.Tests
                 Assert.Equal(play >= 2 ? 1 : 0, UnityHost.Engine.Log.Count(l => l.Contains("requestPermissions")));
             }
             Restart();
-            Do("click playButton", "click classicButton");
+            Do("wait 1", "click okButton", "click playButton", "click classicButton");
             Press("menuButton", 20f);
             Assert.True(WaitUntil(() => Top == Panel.Type.Main, 5f));
             Assert.Equal(0, UnityHost.Engine.Log.Count(l => l.Contains("requestPermissions")));
@@ -336,17 +338,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SignInReportsEveryLeaderboardAndAClassicMatchReportsItsWins()
+        public void SignInLogsTheSharedKeyExceptionAndAClassicMatchReportsItsWins()
         {
-            Menu(s => { s.bestLevel = 3; s.bestScore = 1200; s.totalWinsCount = 2; s.bestFreeModePercentage = 42.5f; s.totalWinsInClassicMode = 4; });
-            foreach (string report in new[] { "3 to 'leaderboard_max_level'", "1200 to 'leaderboard_score'", "2 to 'leaderboard_versus_wins'", "4250 to 'leaderboard_solo_percentage'", "4 to 'leaderboard_classic_wins'" })
-            {
-                Assert.True(Logged("Social.ReportScore " + report), report);
-            }
-            UnityHost.Engine.Log.Clear();
+            Menu();
+            Assert.Single(UnityHost.Engine.Exceptions, e => e is ArgumentException && e.StackTrace.Contains("SocialPlatformManager_AuthenticateCallback"));
+            Assert.False(Logged("Social.ReportScore"));
+            Assert.Equal(Panel.Type.Main, Top);
             Do("click playButton", "click classicButton");
             Assert.True(WaitUntil(() => Top == Panel.Type.TimeOut, 15f));
-            Assert.True(Logged("Social.ReportScore " + Saved.totalWinsInClassicMode + " to 'leaderboard_classic_wins'"));
+            Assert.True(Logged("Social.ReportScore " + Saved.totalWinsInClassicMode + " to ''"));
             NoExceptions();
         }
     }

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace Game.Tests
@@ -59,6 +60,16 @@ namespace Game.Tests
             Assert.Equal(8f, Game.gameConfig.levels[0].firstSpeed);
             Assert.Equal(3f, Game.gameConfig.respawnCooldown);
             NoExceptions();
+        }
+
+        [Fact]
+        public void APickIntoAMissingFolderIsLoggedAndThePanelStaysUsable()
+        {
+            Start();
+            Do("click showConfigButton", "click saveConfigButton", "pick " + Path.Combine(ProfileDir, "no-such-folder", "tuning"));
+            Assert.IsType<DirectoryNotFoundException>(UnityHost.Engine.Exceptions.Last());
+            Assert.True(Config.runtimePanels.activeInHierarchy);
+            Assert.True(File.Exists(SaveThroughPanel()));
         }
 
         [Theory]

@@ -138,6 +138,21 @@ namespace Game.Tests
             Assert.Equal(1, PlayerPrefs.GetInt("RatePopUpShowed"));
         }
 
+        [Theory]
+        [InlineData("rateButton")]
+        [InlineData("closeButton")]
+        public void AfterTheRatePopupTheNextBadgeOfferCountsDown(string button)
+        {
+            Menu(new GameConfig { oneLevelModeRoundTime = 5f, ratePopupShowPlayCount = 1, soloAndClassicModeSpecialOfferGap = 100 }, s => s.skinStatusList.Find(k => k.UUID == "skin-classic").isLocked = false);
+            PlayClassic();
+            Assert.Equal(Panel.Type.Rate, Top);
+            Do("click " + button, "click menuButton", "wait 1");
+            Game.canShowClaimReward = true;
+            PlayClassic();
+            Assert.True(WaitUntil(() => Host.FindActive<TMPro.TMP_Text>("timerText") != null, 8f));
+            Assert.Contains("Last Chance!", Screen());
+        }
+
         [Fact]
         public void EliminationShowsTheRatePopupOncePastTheConfiguredLevel()
         {

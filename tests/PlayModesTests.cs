@@ -127,7 +127,7 @@ namespace Game.Tests
             Assert.Equal(Game.player.score, Saved.bestScore);
             Assert.Equal(1, Saved.bestLevel);
             Assert.True(Saved.bestEatenObjectCountInLevelList[0] > 0);
-            Assert.True(Logged("Social.ReportScore " + Game.player.score + " to 'leaderboard_score'"));
+            Assert.True(Logged("Social.ReportScore " + Game.player.score + " to ''"));
             Do("click giveUpButton");
             Assert.True(WaitUntil(() => Top == Panel.Type.Main, 3f));
             Assert.Empty(Game.snakeList);

@@ -1,5 +1,6 @@
 // Stand-in for the Simple File Browser plug-in's FileBrowser: a save or load dialog stays open with its
-// callbacks until the host answers it with a path (as a person picking a file would) or cancels it.
+// callbacks until the host answers it with a path (as a person picking a file would) or cancels it; an
+// exception in a callback is logged and the scene goes on, as from the plug-in's buttons.
 namespace SimpleFileBrowser
 {
 	public static class FileBrowser
@@ -43,7 +44,7 @@ namespace SimpleFileBrowser
 			OnSuccess success = onSuccess;
 			Close();
 			if( success != null )
-				success( path );
+				UnityHost.Engine.Guard( () => success( path ) );
 		}
 
 		public static void Cancel()
@@ -54,7 +55,7 @@ namespace SimpleFileBrowser
 			OnCancel cancel = onCancel;
 			Close();
 			if( cancel != null )
-				cancel();
+				UnityHost.Engine.Guard( () => cancel() );
 		}
 
 		private static void Close()

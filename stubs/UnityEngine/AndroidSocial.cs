@@ -130,7 +130,7 @@ namespace UnityEngine.SocialPlatforms.Impl
             Debug.Log("Social.localUser signed in");
             if (callback != null)
             {
-                callback(true);
+                UnityHost.Engine.Guard(() => callback(true));
             }
         }
     }

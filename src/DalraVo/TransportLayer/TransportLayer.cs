@@ -73,6 +73,11 @@ namespace DalraVo.TransportLayer
             SocialPlatformManager.Authenticate();
         }
 
+        private void OnApplicationPause(bool paused)
+        {
+            AnalyticManager.OnApplicationPause(paused);
+        }
+
         public void InitializeNotificationManager()
         {
             notificationManager.Initialize();
