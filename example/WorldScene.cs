@@ -49,6 +49,8 @@ namespace Example
             float wall = half + spacing;
             Box(level.levelStaticObjectsParent.transform, "WallNorth", new Vector3(0f, 1f, wall), new Vector3(wall * 2f, 2f, 1f), Material("wall", Color.gray), true);
             Box(level.levelStaticObjectsParent.transform, "WallSouth", new Vector3(0f, 1f, -wall), new Vector3(wall * 2f, 2f, 1f), Material("wall", Color.gray), true);
+            Box(level.levelStaticObjectsParent.transform, "WallEast", new Vector3(wall, 1f, 0f), new Vector3(1f, 2f, wall * 2f), Material("wall", Color.gray), true);
+            Box(level.levelStaticObjectsParent.transform, "WallWest", new Vector3(-wall, 1f, 0f), new Vector3(1f, 2f, wall * 2f), Material("wall", Color.gray), true);
             GameObject mill = Box(level.levelStaticObjectsParent.transform, "Windmill", new Vector3(wall - 2f, 6f, wall - 2f), new Vector3(1f, 4f, 0.2f), Material("windmill", Color.white), false);
             RotateObject rotate = mill.AddComponent<RotateObject>();
             rotate.rotateObj = mill;

@@ -59,9 +59,14 @@ public class CameraController : MonoBehaviour
         zoomTween = DOTween.To(() => offsetFactor, x => offsetFactor = x, zoom, ZoomTime);
     }
 
+    /// <summary>
+    /// Pans into a round's play position over the player, leaving any tutorial focus.
+    /// </summary>
     public void TweenHorizontalMovement(TweenCallback callback)
     {
         KillTween(horizontalTween);
+        KillTween(focusTween);
+        focusBlend = 0f;
         isMovingHorizontally = true;
         horizontalBlend = 0f;
         horizontalStartPosition = transform.position;

@@ -3,14 +3,14 @@ using UnityEngine;
 
 /// <summary>
 /// An AI snake's mind: it steers to the nearest uneaten targets of the arena (sometimes a chain of
-/// several close ones), and keeps its score in step with the player's as StartGame planned it: its
-/// planned score is its score at the round's start plus the player's gain since then times a role
-/// factor. Flagged better for the round (and in head-to-head duels) it gains by its better factor
-/// and leads; in the round whose index is its failLevelId it gains by its loser factor, never more
-/// than the round's limitScoreForLoserAI, and stays under every other rival still playing, so it
-/// ranks last and is eliminated; otherwise it gains by one over its winner factor and trails the
-/// player. Every AIRandomScoreInterval share of the round time it gains an AIRandomScore share of
-/// what it lacks of the plan; what it eats counts only up to the plan, unless it is flagged better.
+/// several close ones) and keeps what it eats times its role factor for the round: its better
+/// factor when flagged better (and in head-to-head duels), so it leads a player eating as much;
+/// its loser factor in the round whose index is its failLevelId; else one over its winner factor,
+/// so it trails. Every AIRandomScoreInterval share of the round time it also gains an
+/// AIRandomScore share of the level's targetEatScoreMean (times loserAIRandomScoreFactor for the
+/// loser). The loser's round gain stops at the round's limitScoreForLoserAI and keeps it under
+/// every other rival still playing, so it ranks below them and is eliminated unless the player
+/// ranks lower.
 /// </summary>
 public class EnemyBrain : MonoBehaviour
 {
@@ -36,7 +36,6 @@ public class EnemyBrain : MonoBehaviour
     private float scoreTimer;
     private float rotationSpeedFactor;
     private int roundStartScore;
-    private int playerRoundStartScore;
     private bool isRoundPrepared;
 
     void Awake()
@@ -86,12 +85,11 @@ public class EnemyBrain : MonoBehaviour
     private void PrepareRound()
     {
         roundStartScore = snake.score;
-        playerRoundStartScore = GameManager.Instance.player.score;
         isRoundPrepared = true;
         if (IsLoser())
         {
             // A score carried from earlier rounds is brought under the other rivals'.
-            snake.score = Mathf.Max(0, Mathf.Min(snake.score, GetPlannedScore()));
+            snake.score = Mathf.Max(0, Mathf.Min(snake.score, GetLoserMaxScore()));
             snake.UpdateScoreText();
             roundStartScore = snake.score;
         }
@@ -129,16 +127,19 @@ public class EnemyBrain : MonoBehaviour
                (isSecondBetter && settings[round] == GameManager.BetterAISetting.DOUBLE);
     }
 
-    private int GetPlannedScore()
+    private float GetRoleFactor()
+    {
+        return IsLoser() ? loserAIScoreFactor : IsBetter() ? betterAIScoreFactor : 1f / winnerAIScoreFactor;
+    }
+
+    /// <summary>
+    /// The highest score the loser may reach this round: its round start plus the round's
+    /// limitScoreForLoserAI (when set), and one under every other rival still playing.
+    /// </summary>
+    private int GetLoserMaxScore()
     {
         GameManager gameManager = GameManager.Instance;
-        float factor = IsLoser() ? loserAIScoreFactor : IsBetter() ? betterAIScoreFactor : 1f / winnerAIScoreFactor;
-        float planned = roundStartScore + (gameManager.player.score - playerRoundStartScore) * factor;
-        if (!IsLoser())
-        {
-            return (int) planned;
-        }
-
+        float maxScore = float.MaxValue;
         float limit = gameManager.GetCurrentLevel().limitScoreForLoserAI;
         if (gameManager.gameType == GameManager.GameType.CLASSIC && gameManager.currentLevelCount >= 1 &&
             gameManager.currentLevelCount <= gameManager.gameConfig.levelConfigList.Count)
@@ -148,7 +149,7 @@ public class EnemyBrain : MonoBehaviour
 
         if (limit > 0f)
         {
-            planned = Mathf.Min(planned, roundStartScore + limit);
+            maxScore = roundStartScore + limit;
         }
 
         List<Snake> snakeList = gameManager.snakeList;
@@ -157,48 +158,47 @@ public class EnemyBrain : MonoBehaviour
             Snake other = snakeList[i];
             if (other != snake && other.enemyBrain != null && !other.isDead && !other.enemyBrain.IsLoser())
             {
-                planned = Mathf.Min(planned, other.score - 1);
+                maxScore = Mathf.Min(maxScore, other.score - 1);
             }
         }
 
-        return (int) planned;
+        return maxScore >= int.MaxValue ? int.MaxValue : (int) maxScore;
     }
 
-    /// <summary>
-    /// The score an eaten object may add during a round: all of it for a rival flagged better than
-    /// the player this round, else (and in a duel, where the rival's head start counts) what the
-    /// snake lacks of its planned score.
-    /// </summary>
-    public int LimitScoreGain(int gain)
+    private int CapGain(int gain)
     {
-        if (GameManager.Instance.gameState != GameManager.GameState.GAME ||
-            (IsBetter() && !GameManager.Instance.IsVersusMode()))
+        if (!IsLoser())
         {
             return gain;
         }
 
+        return Mathf.Clamp(GetLoserMaxScore() - snake.score, 0, gain);
+    }
+
+    /// <summary>
+    /// The score an eaten object's points add: times the role factor, capped for the loser.
+    /// </summary>
+    public int LimitScoreGain(int gain)
+    {
         if (!isRoundPrepared)
         {
             PrepareRound();
         }
 
-        return Mathf.Clamp(GetPlannedScore() - snake.score, 0, gain);
+        return CapGain((int) (gain * GetRoleFactor()));
     }
 
     private void GainRandomScore()
     {
         GameManager.GameConfigs gameConfig = GameManager.Instance.gameConfig;
-        float share = Random.Range(gameConfig.AIRandomScoreMinFactor, gameConfig.AIRandomScoreMaxFactor);
-        float gain = (GetPlannedScore() - snake.score) * share;
+        float gain = Random.Range(gameConfig.AIRandomScoreMinFactor, gameConfig.AIRandomScoreMaxFactor) *
+                     GameManager.Instance.GetCurrentLevel().targetEatScoreMean;
         if (IsLoser())
         {
             gain *= gameConfig.loserAIRandomScoreFactor;
         }
 
-        if (gain >= 1f)
-        {
-            snake.GainScore((int) gain);
-        }
+        snake.GainScore(CapGain((int) gain));
     }
 
     private void Steer()

@@ -366,6 +366,7 @@ public class GameManager : MonoBehaviour
             DOTween.SetTweensCapacity(500, 312);
 
             playerController = player.GetComponent<PlayerController>();
+            reflectCooldownWFS = new WaitForSeconds(0.25f);
 
             playCount = PlayerPrefs.GetInt("PlayCount", 0);
             isFirstPlayForClassicMode = (PlayerPrefs.GetInt("IsFirstPlayForClassicMode", 0) == 0);

@@ -64,6 +64,8 @@ public class Snake : MonoBehaviour
     private float eatenTargetScore;
     private float totalTargetScore;
 
+    private readonly List<Collider> reflectedColliders = new List<Collider>();
+
     private Target ghostTarget;
     private bool isGhostTargetShownEaten;
     private float ghostEatenTimer;
@@ -119,6 +121,7 @@ public class Snake : MonoBehaviour
         currentLevel = tempLevel.startLevel;
         isDead = false;
         isStopped = false;
+        reflectedColliders.Clear();
         dieReason = DieReason.NEXT_LEVEL;
 
         thisTransform.localPosition = Vector3.zero;
@@ -275,12 +278,12 @@ public class Snake : MonoBehaviour
 
     /// <summary>
     /// Turns the head toward a direction on the ground; the rotation factor is a share of the
-    /// remaining turn per second.
+    /// remaining turn per second. Right after turning back off a wall the head holds its course.
     /// </summary>
     public void SteerTowards(Vector3 direction, float rotationSpeedFactor, float deltaTime)
     {
         direction.y = 0f;
-        if (direction.sqrMagnitude < 0.000001f)
+        if (reflectedColliders.Count > 0 || direction.sqrMagnitude < 0.000001f)
         {
             return;
         }
@@ -337,6 +340,12 @@ public class Snake : MonoBehaviour
             return;
         }
 
+        if (System.Array.IndexOf(tempLevel.staticObjectsColliderArray, other) >= 0)
+        {
+            ReflectFrom(other);
+            return;
+        }
+
         Target target = other.GetComponent<Target>();
         if (target == null)
         {
@@ -369,6 +378,40 @@ public class Snake : MonoBehaviour
 
         GainScore(points);
         StartEatAcceleration();
+    }
+
+    /// <summary>
+    /// A static object of the arena (a wall) turns the head back off its face, each object at most
+    /// once per reflectCooldownWFS, and the head holds that course until then; the face is the
+    /// side of its bounds the head came in from.
+    /// </summary>
+    private void ReflectFrom(Collider other)
+    {
+        if (reflectedColliders.Contains(other))
+        {
+            return;
+        }
+
+        Bounds bounds = other.bounds;
+        Vector3 offset = headParent.position - bounds.center;
+        Vector3 normal = Mathf.Abs(offset.x) * bounds.extents.z > Mathf.Abs(offset.z) * bounds.extents.x
+            ? new Vector3(Mathf.Sign(offset.x), 0f, 0f)
+            : new Vector3(0f, 0f, Mathf.Sign(offset.z));
+        Vector3 heading = headParent.forward;
+        heading.y = 0f;
+        float into = Vector3.Dot(heading, normal);
+        if (into < 0f)
+        {
+            headParent.rotation = Quaternion.LookRotation(heading - 2f * into * normal);
+            StartCoroutine(ReflectCooldown(other));
+        }
+    }
+
+    private System.Collections.IEnumerator ReflectCooldown(Collider other)
+    {
+        reflectedColliders.Add(other);
+        yield return GameManager.Instance.reflectCooldownWFS;
+        reflectedColliders.Remove(other);
     }
 
     private static bool IsOnScreen(Vector3 position)
@@ -656,6 +699,14 @@ public class Snake : MonoBehaviour
             isInPool = true;
             DisableCrown();
             GameManager.Instance.snakeList.Remove(this);
+            // Its arrow goes back to the pool with it, so a snake taken again gets one new arrow.
+            SnakeArrowIndicator arrow = GameManager.Instance.snakeArrowIndicatorList.Find(x => x.mySnake == this);
+            if (arrow != null)
+            {
+                GameManager.Instance.snakeArrowIndicatorList.Remove(arrow);
+                PoolManager.Instance.Despawn(GameManager.SnakeArrowIndicatorPoolName, arrow.gameObject);
+            }
+
             PoolManager.Instance.Despawn(GameManager.SnakePoolName, rootTransform.gameObject);
             return;
         }

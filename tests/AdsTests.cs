@@ -14,7 +14,8 @@ namespace Game.Tests
     public class AdsTests : GameTest
     {
         /// <summary>A saved profile past the tutorial, on a remote config with short rounds (two elimination
-        /// rounds, then duels whose rival starts rivalStart points from the player).</summary>
+        /// rounds, then duels whose rival starts rivalStart points from the player) and rivals that score
+        /// nothing, so an idle player passes the rounds.</summary>
         private void Menu(Action<SaveState> profile = null, int rivalStart = -100000, bool offerAfterRound1 = false)
         {
             Start(Remote(rivalStart, offerAfterRound1));
@@ -37,7 +38,8 @@ namespace Game.Tests
             {
                 { GameScene.GameConfigKey, Helper.Encrypt(UnityEngine.JsonUtility.ToJson(config)) },
                 { GameScene.LevelConfigKey, Helper.Encrypt(UnityEngine.JsonUtility.ToJson(rounds)) },
-                { GameScene.AIVersusConfigKey, Helper.Encrypt(UnityEngine.JsonUtility.ToJson(new AIVersusConfig { ASTi1Sc = rivalStart })) }
+                { GameScene.AIConfigKey, Helper.Encrypt(UnityEngine.JsonUtility.ToJson(new AIConfig { wiAIMiFa = 1e9f, wiAIMaFa = 1e9f, losAIMiFa = 0f, losAIMaFa = 0f, AIRnScMiFa = 0f, AIRnScMaFa = 0f, OLWiAIMiFa = 1e9f, OLWiAIMaFa = 1e9f, OLLosAIMiFa = 0f, OLLosAIMaFa = 0f, beAIMiFa = 0f, beAIMaFa = 0f, OLBeAIMiFa = 0f, OLBeAIMaFa = 0f })) },
+                { GameScene.AIVersusConfigKey, Helper.Encrypt(UnityEngine.JsonUtility.ToJson(new AIVersusConfig { ASTi1Sc = rivalStart, vsAILowLiMi = 0f })) }
             }));
             return file;
         }

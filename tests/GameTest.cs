@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Example;
+using UnityEngine;
 using UnityHost;
 using Xunit;
 
@@ -77,6 +78,32 @@ namespace Game.Tests
                 Do("touch 540 900", "release");
             }
             WaitUntil(() => Game.gameType == GameManager.GameType.ONE_LEVEL_MODE, 5f);
+        }
+
+        /// <summary>Drags from the touch point toward the nearest uneaten target, as a person steering.</summary>
+        protected static void SteerToNearestTarget()
+        {
+            Vector3 head = Game.player.transform.position;
+            Target target = Game.GetCurrentLevel().targetArray.Where(t => !t.isEaten)
+                .OrderBy(t => (t.transform.position - head).sqrMagnitude).FirstOrDefault();
+            if (target != null)
+            {
+                Vector3 way = (target.transform.position - head).normalized * 80f;
+                Do(string.Format("drag {0:0} {1:0}", 540f + way.x, 900f + way.z));
+            }
+        }
+
+        /// <summary>Steers at the nearest targets until the round ends.</summary>
+        protected static void PlayRound()
+        {
+            Assert.True(WaitUntil(() => Game.gameState == GameManager.GameState.GAME, 10f));
+            Do("touch 540 900");
+            while (Game.gameState == GameManager.GameState.GAME)
+            {
+                SteerToNearestTarget();
+                Wait(0.2f);
+            }
+            Do("release");
         }
 
         /// <summary>None but the sign-in report's, which every launch logs (the leaderboard IDs share one key).</summary>

@@ -158,7 +158,7 @@ namespace Game.Tests
         {
             Menu(new GameConfig { ratePopupShowLevel = 1 }, null, 5f);
             Do("click playButton", "click eliminationButton");
-            WaitUntil(() => Top != Panel.Type.Game, 30f);
+            PlayRound();
             Assert.True(Game.player.isSkippedLevel);
             Wait(3f);
             Assert.Equal(Panel.Type.Rate, Top);

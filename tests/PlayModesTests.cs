@@ -43,31 +43,6 @@ namespace Game.Tests
             Assert.True(WaitUntil(() => Top == Panel.Type.Main, 3f));
         }
 
-        /// <summary>Drags from the touch point toward the nearest uneaten target, as a person steering.</summary>
-        private static void SteerToNearestTarget()
-        {
-            Vector3 head = Game.player.transform.position;
-            Target target = Game.GetCurrentLevel().targetArray.Where(t => !t.isEaten)
-                .OrderBy(t => (t.transform.position - head).sqrMagnitude).FirstOrDefault();
-            if (target != null)
-            {
-                Vector3 way = (target.transform.position - head).normalized * 80f;
-                Do(string.Format("drag {0:0} {1:0}", 540f + way.x, 900f + way.z));
-            }
-        }
-
-        private static void PlayRound()
-        {
-            Assert.True(WaitUntil(() => Game.gameState == GameManager.GameState.GAME, 10f));
-            Do("touch 540 900");
-            while (Game.gameState == GameManager.GameState.GAME)
-            {
-                SteerToNearestTarget();
-                Wait(0.2f);
-            }
-            Do("release");
-        }
-
         /// <summary>Lets the time-out panel's animation run, closing a popup over it (skin unlocked, offer).</summary>
         private static string TimeOutScreen()
         {
@@ -135,7 +110,39 @@ namespace Game.Tests
             NoExceptions();
         }
 
-        /// <summary>The duel rival starts 5000 behind (head start) or, unadjusted, 5000 ahead, and gains by its better factor.</summary>
+        [Fact]
+        public void AnIdlePlayerFailsTheRoundAndIsOfferedARevive()
+        {
+            StartAtMenu(Remote(4, 8f));
+            Do("click playButton", "click eliminationButton");
+            Assert.True(WaitUntil(() => Top == Panel.Type.Revive, 15f));
+            Assert.Equal(Game.player.id, Game.listedIds.Last());
+            Do("wait 2", "click exitButton");
+            Assert.Contains("bannerLevelText: LEVEL 1 | completedText: FAILED!", TimeOutScreen());
+            NoExceptions();
+        }
+
+        [Fact]
+        public void ASnakeDrivenAtAWallTurnsBackAndStaysInTheArena()
+        {
+            StartAtMenu(Remote(2, 11f));
+            Do("click playButton", "click classicButton");
+            Assert.True(WaitUntil(() => Game.gameState == GameManager.GameState.GAME, 5f));
+            Vector3 centre = Game.GetCurrentLevel().levelParent.transform.position;
+            Do("touch 540 900", "release");
+            float farthest = 0f;
+            while (Game.gameState == GameManager.GameState.GAME)
+            {
+                Vector3 offset = Game.player.transform.position - centre;
+                farthest = Mathf.Max(farthest, Mathf.Max(Mathf.Abs(offset.x), Mathf.Abs(offset.z)));
+                Wait(0.1f);
+            }
+            // The walls' inner faces stand 34.5 from the centre.
+            Assert.InRange(farthest, 30f, 34.5f);
+            NoExceptions();
+        }
+
+        /// <summary>The duel rival starts 5000 behind (head start) or, unadjusted, 5000 ahead.</summary>
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
@@ -162,11 +169,13 @@ namespace Game.Tests
             Snake rival = Game.snakeList.Single(s => s != Game.player);
             Assert.DoesNotContain(rivals, s => s != rival && s.gameObject.activeInHierarchy);
             Assert.Equal(10000000, rival.enemyBrain.failLevelId);
+            // Snakes gone from the run took their arrows with them: the duel has one, the rival's.
+            Assert.Equal(new[] { rival }, Game.snakeArrowIndicatorList.Select(a => a.mySnake));
             int rivalStart = rival.score, playerStart = Game.player.score;
             Assert.Equal(playerStart + (headStart ? -5000 : 5000), rivalStart);
             PlayRound();
             Assert.True(Game.player.score > playerStart);
-            Assert.InRange(rival.score, rivalStart + 1, rivalStart + (Game.player.score - playerStart) * rival.enemyBrain.betterAIScoreFactor);
+            Assert.True(rival.score > rivalStart);
             string screen = TimeOutScreen();
             Assert.Equal(headStart, Game.listedIds[0] == Game.player.id);
             Assert.Contains("bannerLevelText: LEVEL 4 | completedText: " + (headStart ? "COMPLETED!" : "FAILED!"), screen);
@@ -204,27 +213,25 @@ namespace Game.Tests
             NoExceptions();
         }
 
-        /// <summary>Seeds whose classic match draws each better setting: only the flagged better rivals end ahead.</summary>
+        /// <summary>Eating wins the classic match (a win counts); no play ends it last. Every gap plays offers to start bigger.</summary>
         [Theory]
-        [InlineData(1, GameManager.BetterAISetting.NONE, "1st")]
-        [InlineData(3, GameManager.BetterAISetting.SINGLE, "2nd")]
-        [InlineData(2, GameManager.BetterAISetting.DOUBLE, "3rd")]
-        public void ClassicMatchPlacesThePlayerBehindTheBetterRivalsAndEveryGapPlaysOffersToStartBigger(int seed, GameManager.BetterAISetting better, string place)
+        [InlineData(true, 2, "1st")]
+        [InlineData(false, 1, "8th")]
+        public void ClassicMatchIsWonByEatingAndLostIdleAndEveryGapPlaysOffersToStartBigger(bool steer, int seed, string place)
         {
-            StartAtMenu(Remote(2, 4f, g => g.classicModeStartBiggerGap = 2), seed);
+            StartAtMenu(Remote(2, 8f, g => g.classicModeStartBiggerGap = 2), seed);
             int wins = Saved.totalWinsInClassicMode;
             Do("click playButton", "click classicButton");
             Assert.Equal(GameManager.GameType.ONE_LEVEL_MODE, Game.gameType);
             Assert.Equal(4, Game.GetCurrentLevelId());
             Assert.Equal(8, Game.snakeList.Count);
-            Assert.Equal(better, Game.betterAISettingsOfLevels[0]);
-            List<Snake> rivals = Game.snakeList.Where(s => s != Game.player).ToList();
-            PlayRound();
-            Assert.Equal(1 + (int)better, Game.playerPlacement);
-            Assert.Equal(Game.listedIds.IndexOf(Game.player.id) + 1, Game.playerPlacement);
-            Assert.All(rivals.Where(s => s.score >= Game.player.score), s => Assert.True(s.enemyBrain.isFirstBetter || s.enemyBrain.isSecondBetter));
+            if (steer)
+            {
+                PlayRound();
+            }
+            Assert.True(WaitUntil(() => Top != Panel.Type.Game, 12f));
             Assert.Contains("bannerLevelText: " + place + " | completedText: PLACE!", TimeOutScreen());
-            Assert.Equal(wins + (better == GameManager.BetterAISetting.NONE ? 1 : 0), Saved.totalWinsInClassicMode);
+            Assert.Equal(wins + (steer ? 1 : 0), Saved.totalWinsInClassicMode);
             Assert.Equal(2, Saved.playCountForClassic);
 
             Do("click menuButton");
