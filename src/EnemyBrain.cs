@@ -139,7 +139,7 @@ public class EnemyBrain : MonoBehaviour
     private int GetLoserMaxScore()
     {
         GameManager gameManager = GameManager.Instance;
-        float maxScore = float.MaxValue;
+        int maxScore = int.MaxValue;
         float limit = gameManager.GetCurrentLevel().limitScoreForLoserAI;
         if (gameManager.gameType == GameManager.GameType.CLASSIC && gameManager.currentLevelCount >= 1 &&
             gameManager.currentLevelCount <= gameManager.gameConfig.levelConfigList.Count)
@@ -149,7 +149,7 @@ public class EnemyBrain : MonoBehaviour
 
         if (limit > 0f)
         {
-            maxScore = roundStartScore + limit;
+            maxScore = roundStartScore + (int) limit;
         }
 
         List<Snake> snakeList = gameManager.snakeList;
@@ -162,7 +162,7 @@ public class EnemyBrain : MonoBehaviour
             }
         }
 
-        return maxScore >= int.MaxValue ? int.MaxValue : (int) maxScore;
+        return maxScore;
     }
 
     private int CapGain(int gain)

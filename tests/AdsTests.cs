@@ -343,7 +343,7 @@ namespace Game.Tests
         public void SignInLogsTheSharedKeyExceptionAndAClassicMatchReportsItsWins()
         {
             Menu();
-            Assert.Single(UnityHost.Engine.Exceptions, e => e is ArgumentException && e.StackTrace.Contains("SocialPlatformManager_AuthenticateCallback"));
+            Assert.Single(UnityHost.Engine.Exceptions, e => e is ArgumentException && IsSignInReport(e));
             Assert.False(Logged("Social.ReportScore"));
             Assert.Equal(Panel.Type.Main, Top);
             Do("click playButton", "click classicButton");

@@ -106,10 +106,15 @@ namespace Game.Tests
             Do("release");
         }
 
-        /// <summary>None but the sign-in report's, which every launch logs (the leaderboard IDs share one key).</summary>
+        /// <summary>The sign-in report's exception, which every launch logs (the leaderboard IDs share one key).</summary>
+        protected static bool IsSignInReport(Exception e)
+        {
+            return e.StackTrace.Contains("SocialPlatformManager_AuthenticateCallback");
+        }
+
         protected static void NoExceptions()
         {
-            Exception[] exceptions = Engine.Exceptions.Where(e => !e.StackTrace.Contains("SocialPlatformManager_AuthenticateCallback")).ToArray();
+            Exception[] exceptions = Engine.Exceptions.Where(e => !IsSignInReport(e)).ToArray();
             Assert.True(exceptions.Length == 0, string.Join("\n", exceptions.Select(e => e.ToString())));
         }
 
