@@ -130,9 +130,14 @@ public class UIManager : MonoBehaviour
             tempPanel.isCurrentlyPopup = false;
         }
 
-        // Popups never become currentPanel, so currentPanel stays the screen underneath.
+        // Popups never become currentPanel, so currentPanel stays the screen underneath. A new
+        // screen replacing a popup hides that screen too.
         if (!tempPanel.isCurrentlyPopup)
         {
+            if (topPanelOrPopup != null && topPanelOrPopup.isCurrentlyPopup && currentPanel != tempPanel)
+            {
+                currentPanel.gameObject.SetActive(false);
+            }
             currentPanel = tempPanel;
         }
 

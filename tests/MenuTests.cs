@@ -86,6 +86,16 @@ namespace Game.Tests
             Assert.DoesNotContain("socialButton", Screen());
         }
 
+        [Fact]
+        public void ARoundEndingUnderASkinUnlockPopupLeavesOnlyTheTimeOutScreen()
+        {
+            Menu(new GameConfig { oneLevelModeRoundTime = 5f }, s => s.skinStatusList.Find(k => k.UUID == "skin-classic").isLocked = false);
+            Do("click socialButton", "click playButton", "click classicButton", "wait 2");
+            Assert.Equal(Panel.Type.SkinUnlock, Top);
+            Assert.True(WaitUntil(() => Top == Panel.Type.TimeOut, 10f));
+            Assert.Equal(new[] { Panel.Type.TimeOut }, Object.FindObjectsOfType<Panel>().Where(p => p.gameObject.activeInHierarchy).Select(p => p.panelType));
+        }
+
         [Theory]
         [InlineData(true, 1)]
         [InlineData(false, 0)]
