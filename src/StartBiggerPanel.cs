@@ -15,6 +15,7 @@ public class StartBiggerPanel : Panel
 
     private Tweener startBiggerCountdownTween;
     private Tweener startBiggerSnakesBeatSequence;
+    private Tweener startBiggerPopInTween;
 
     void Awake()
     {
@@ -48,8 +49,9 @@ public class StartBiggerPanel : Panel
         {
             closeButton.gameObject.SetActive(true);
         });
-        // The countdown only starts after the 0.3 s pop-in, which itself waits 0.1 s.
-        backgroundTransform.DOScale(1, 0.3f).SetDelay(0.1f).OnComplete(() =>
+        // The countdown only starts after the 0.3 s pop-in, which itself waits 0.1 s; watching
+        // during the pop-in kills it, so no countdown starts under the ad.
+        startBiggerPopInTween = backgroundTransform.DOScale(1, 0.3f).SetDelay(0.1f).OnComplete(() =>
         {
             StartStartBiggerButtonAnim();
         });
@@ -80,6 +82,10 @@ public class StartBiggerPanel : Panel
 
     private void KillStartBiggerCountdownTweens()
     {
+        if (startBiggerPopInTween != null && startBiggerPopInTween.IsActive())
+        {
+            startBiggerPopInTween.Kill();
+        }
         if (startBiggerCountdownTween != null && startBiggerCountdownTween.IsActive())
         {
             startBiggerCountdownTween.Kill();
