@@ -68,8 +68,9 @@ public class RevivePanel : Panel
 
     private void OnEnable()
     {
-        // The panel can be re-enabled while a close animation or the delayed exit reveal is still
-        // running; killing both stops old callbacks firing on the new showing.
+        // The panel can be re-enabled while a close animation, the delayed exit reveal or the
+        // countdown and heartbeat are still running; killing them all stops old callbacks firing
+        // on the new showing.
         if (panelSequence != null && panelSequence.IsActive())
         {
             panelSequence.Kill();
@@ -78,6 +79,7 @@ public class RevivePanel : Panel
         {
             exitButtonTween.Kill();
         }
+        KillSkipLevelCountdownTweens();
 
         if (GameManager.Instance.gameType == GameManager.GameType.FREE_MODE)
         {
