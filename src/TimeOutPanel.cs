@@ -145,8 +145,8 @@ public class TimeOutPanel : Panel
     }
  
     /// <summary>
-    /// If the stack has entries, this pops the latest one and shows that type again. Only when the
-    /// stack is empty is the particle camera turned off.
+    /// Drops the current particle and shows the one opened before it again. Only when none is left
+    /// is the particle camera turned off.
     /// </summary>
     public void CloseCurrentParticle()
     {
@@ -154,8 +154,10 @@ public class TimeOutPanel : Panel
         starParticle.SetActive(false);
  
         if (openedParticles.Count > 0)
+            openedParticles.Pop();
+        if (openedParticles.Count > 0)
         {
-            if (openedParticles.Pop() == ParticleType.Star)
+            if (openedParticles.Peek() == ParticleType.Star)
                 starParticle.SetActive(true);
             else
                 rainParticle.SetActive(true);
@@ -436,7 +438,7 @@ public class TimeOutPanel : Panel
                     DOVirtual.DelayedCall(0.5f, () => menuButton.interactable = true);
                     PlayerPrefs.SetInt("RatePopUpShowed", 1);
                 }
-                panelSequence.Join(buttonsRectTransform.DOAnchorPosX(0.0f, 1.0f));
+                buttonsRectTransform.DOAnchorPosX(0.0f, 1.0f);
             });
         }
         else

@@ -213,6 +213,29 @@ namespace Game.Tests
             NoExceptions();
         }
 
+        [Fact]
+        public void SoloRoundEndSlidesTheButtonsInWithoutADOTweenWarning()
+        {
+            StartAtMenu(Remote(2, 5f));
+            AppodealAds.Unity.Api.Appodeal.StandInRewardedVideoLoaded = false;
+            Do("click playButton", "click soloRunButton");
+            Assert.True(WaitUntil(() => Top == Panel.Type.TimeOut, 10f));
+            TimeOutScreen();
+            Assert.Equal(0f, UIManager.Instance.timeOutPanel.buttonsRectTransform.anchoredPosition.x);
+            Assert.False(Logged("DOTween:"));
+        }
+
+        [Fact]
+        public void WatchingDuringTheStartBiggerPopInLeavesTheMatchRunning()
+        {
+            StartAtMenu(Remote(2, 8f, g => g.classicModeStartBiggerGap = 1));
+            Do("click playButton", "click classicButton", "click watchButton");
+            Assert.True(WaitUntil(() => Game.gameState == GameManager.GameState.GAME, 6f));
+            Wait(6f);
+            Assert.Equal(Panel.Type.Game, Top);
+            Assert.False(Logged("StartBiggerPanel_Expired"));
+        }
+
         /// <summary>Eating wins the classic match (a win counts); no play ends it last. Every gap plays offers to start bigger.</summary>
         [Theory]
         [InlineData(true, 2, "1st")]
