@@ -319,6 +319,55 @@ namespace Game.Tests
             NoExceptions();
         }
 
+        private static int Requests(bool rewarded) => Count(MoPubAndroid.Calls, rewarded ? "RequestRewardedVideo" : "RequestInterstitialAd");
+
+        private static void Request(bool rewarded)
+        {
+            if (rewarded)
+            {
+                DalraVo.TransportLayer.TransportLayer.AdManager.RequestRewardedVideo("rewarded-unit");
+            }
+            else
+            {
+                DalraVo.TransportLayer.TransportLayer.AdManager.RequestInterstitialAd("interstitial-unit");
+            }
+        }
+
+        /// <summary>A request while the ad is loaded (as after a fallback ad closes) leaves no loop
+        /// behind, so the ad is requested again once it expires.</summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void AnAdRequestedWhileLoadedIsRequestedAgainAfterItExpires(bool rewarded)
+        {
+            Start();
+            Wait(0.5f);
+            Request(rewarded);
+            Wait(1f);
+            MoPubAndroid.StandInExpire(rewarded ? "rewarded-unit" : "interstitial-unit");
+            Request(rewarded);
+            Wait(0.5f);
+            Assert.Equal(2, Requests(rewarded));
+            NoExceptions();
+        }
+
+        /// <summary>With no fill on a slow network (an answer a second after each request), each
+        /// retry waits for the answer to the last request.</summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void UnfilledRequestsRetryOnlyAfterEachAnswer(bool rewarded)
+        {
+            Start();
+            MoPubAndroid.StandInNoFill = true;
+            MoPubAndroid.StandInLoadFrames = 60;
+            DalraVo.TransportLayer.TransportLayer.AdManager.Restart();
+            Request(rewarded);
+            Wait(3f);
+            Assert.Equal(3, Requests(rewarded));
+            NoExceptions();
+        }
+
         [Fact]
         public void TheNotificationPermissionIsAskedOnceAfterTheSecondPlay()
         {

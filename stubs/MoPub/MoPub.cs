@@ -98,6 +98,11 @@ public static class MoPubManager
         OnInterstitialDismissedEvent?.Invoke(adUnitId);
     }
 
+    internal static void InterstitialExpired(string adUnitId)
+    {
+        OnInterstitialExpiredEvent?.Invoke(adUnitId);
+    }
+
     internal static void RewardedVideoLoaded(string adUnitId)
     {
         OnRewardedVideoLoadedEvent?.Invoke(adUnitId);
@@ -106,6 +111,11 @@ public static class MoPubManager
     internal static void RewardedVideoFailed(string adUnitId, string error)
     {
         OnRewardedVideoFailedEvent?.Invoke(adUnitId, error);
+    }
+
+    internal static void RewardedVideoExpired(string adUnitId)
+    {
+        OnRewardedVideoExpiredEvent?.Invoke(adUnitId);
     }
 
     internal static void RewardedVideoShown(string adUnitId)
@@ -137,6 +147,9 @@ public static class MoPubAndroid
     /// <summary>Stand-in setting: the viewer watches a rewarded video to the end (reward before close).</summary>
     public static bool StandInWatchToEnd = true;
 
+    /// <summary>Stand-in setting: frames an interstitial or rewarded request takes to answer (the real SDK waits on the network).</summary>
+    public static int StandInLoadFrames = 1;
+
     /// <summary>The reward a finished rewarded video grants.</summary>
     public static MoPubBase.Reward StandInReward = new MoPubBase.Reward { Label = "reward", Amount = 1 };
 
@@ -153,10 +166,29 @@ public static class MoPubAndroid
     {
         StandInNoFill = false;
         StandInWatchToEnd = true;
+        StandInLoadFrames = 1;
         Calls.Clear();
         loadedInterstitials.Clear();
         loadedRewardedVideos.Clear();
         IsSdkInitialized = false;
+    }
+
+    /// <summary>Stand-in action: the unit's loaded interstitial or rewarded video expires, as the real SDK reports after some hours.</summary>
+    public static void StandInExpire(string adUnitId)
+    {
+        if (loadedInterstitials.Remove(adUnitId))
+        {
+            MoPubManager.InterstitialExpired(adUnitId);
+        }
+        if (loadedRewardedVideos.Remove(adUnitId))
+        {
+            MoPubManager.RewardedVideoExpired(adUnitId);
+        }
+    }
+
+    private static void Answer(int frames, Action action)
+    {
+        Engine.NextFrame(frames > 1 ? () => Answer(frames - 1, action) : action);
     }
 
     private static void Record(string call)
@@ -237,7 +269,7 @@ public static class MoPubAndroid
     {
         Record(string.Format("RequestInterstitialAd({0})", adUnitId));
         bool noFill = StandInNoFill;
-        Engine.NextFrame(() =>
+        Answer(StandInLoadFrames, () =>
         {
             if (noFill)
             {
@@ -272,7 +304,7 @@ public static class MoPubAndroid
     {
         Record(string.Format("RequestRewardedVideo({0})", adUnitId));
         bool noFill = StandInNoFill;
-        Engine.NextFrame(() =>
+        Answer(StandInLoadFrames, () =>
         {
             if (noFill)
             {

@@ -404,10 +404,12 @@ namespace DalraVo.TransportLayer.Production
     public void RequestInterstitialAd(string adUnitId)
     {
       // Only one loop runs per unit: the unit is skipped while its routine is non-null, and the
-      // routine clears that field itself when it exits.
+      // routine clears that field itself when it exits. StartCoroutine runs the routine up to its
+      // first yield, so a routine that ended there (the unit not REQUESTING) leaves no handle.
       if (this.isEnabled && interstitialAdUnitRequestMapping.ContainsKey(adUnitId) && interstitialAdUnitRequestMapping[adUnitId].requestRoutine == null)
       {
-        interstitialAdUnitRequestMapping[adUnitId].requestRoutine = this.container.StartCoroutine(this.RequestInterstitialRoutine(adUnitId));
+        Coroutine routine = this.container.StartCoroutine(this.RequestInterstitialRoutine(adUnitId));
+        interstitialAdUnitRequestMapping[adUnitId].requestRoutine = interstitialAdUnitRequestMapping[adUnitId].requestStatus == AdRequestStatus.REQUESTING ? routine : null;
       }
     }
 
@@ -507,7 +509,6 @@ namespace DalraVo.TransportLayer.Production
         if (adRequestData.requestStatus == AdRequestStatus.NONE || (adRequestData.requestStatus == AdRequestStatus.FILLED && !this.IsInterstitialReady(adUnitId)))
         {
           this.Log("Interstitial request start");
-          this.interstitialAdUnitRequestMapping[adUnitId].requestStatus = AdRequestStatus.REQUESTING;
 
           // The index is clamped to the last interval. With intervals {0, 5, 30}, the waits before
           // each attempt are 0, 5, 30, 30 and so on.
@@ -517,6 +518,7 @@ namespace DalraVo.TransportLayer.Production
           }
           do
           {
+            this.interstitialAdUnitRequestMapping[adUnitId].requestStatus = AdRequestStatus.REQUESTING;
             // While there is no connectivity, it polls once per second, and the retry delay only
             // starts after the network comes back.
             while (Application.internetReachability == NetworkReachability.NotReachable)
@@ -615,9 +617,11 @@ namespace DalraVo.TransportLayer.Production
         return;
       }
 
+      // As for interstitials, a routine that ended before its first yield leaves no handle.
       if (this.rewardedAdUnitRequestMapping.ContainsKey(adUnitId) && this.rewardedAdUnitRequestMapping[adUnitId].requestRoutine == null)
       {
-        this.rewardedAdUnitRequestMapping[adUnitId].requestRoutine = this.container.StartCoroutine(this.RequestRewardedAdRoutine(adUnitId));
+        Coroutine routine = this.container.StartCoroutine(this.RequestRewardedAdRoutine(adUnitId));
+        this.rewardedAdUnitRequestMapping[adUnitId].requestRoutine = this.rewardedAdUnitRequestMapping[adUnitId].requestStatus == AdRequestStatus.REQUESTING ? routine : null;
       }
     }
 
@@ -709,7 +713,6 @@ namespace DalraVo.TransportLayer.Production
         if (adRequestData.requestStatus == AdRequestStatus.NONE || (adRequestData.requestStatus == AdRequestStatus.FILLED && !this.HasRewardedVideo(adUnitId)))
         {
           this.Log("Rewarded request start");
-          this.rewardedAdUnitRequestMapping[adUnitId].requestStatus = AdRequestStatus.REQUESTING;
 
           if (intervalIndex >= rewardedRequestIntervals.Length)
           {
@@ -718,6 +721,7 @@ namespace DalraVo.TransportLayer.Production
 
           do
           {
+            this.rewardedAdUnitRequestMapping[adUnitId].requestStatus = AdRequestStatus.REQUESTING;
             while (Application.internetReachability == NetworkReachability.NotReachable)
             {
               yield return this.wf1sec;
