@@ -58,6 +58,14 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AFirstPlayWithoutANameSavesTheDefaultName()
+        {
+            Start();
+            PlayTutorial();
+            Assert.Equal("boas.io", PlayerPrefs.GetString("PlayerName"));
+        }
+
+        [Fact]
         public void CheckpointPausesTheSnakeAndPointsTheCameraAtTheTargetUntilATouch()
         {
             Start();
