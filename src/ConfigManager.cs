@@ -102,8 +102,8 @@ public class ConfigManager : MonoBehaviour
     }
     /// <summary>
     /// Copies only public int, float and bool fields. Strings, arrays, lists and nested objects
-    /// keep their current values. The file must hold at least as many levels as the live config,
-    /// because the index runs over the live array.
+    /// keep their current values. Levels are copied up to the shorter of the two arrays; extra
+    /// levels on either side are left unchanged.
     /// </summary>
     public void LoadFromFileComponentFields()
     {
@@ -119,7 +119,7 @@ public class ConfigManager : MonoBehaviour
             }
         }
 
-        for (int index = 0; index < gameConfigObject.levels.Length; index++)
+        for (int index = 0; index < gameConfigObject.levels.Length && index < tempGameConfig.levels.Length; index++)
         {
             var levelType = gameConfigObject.levels[index].GetType();
             FieldInfo[] levelFields = levelType.GetFields();

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Game.Tests
@@ -59,6 +60,23 @@ namespace Game.Tests
             Do("click showConfigButton", "click defaultConfigButton", "wait 0.1");
             Assert.Equal(8f, Game.gameConfig.levels[0].firstSpeed);
             Assert.Equal(3f, Game.gameConfig.respawnCooldown);
+            NoExceptions();
+        }
+
+        [Fact]
+        public void AFileWithFewerLevelsLoadsWithoutAnExceptionAndItsNumbersApply()
+        {
+            Start();
+            string file = SaveThroughPanel();
+            JObject json = JObject.Parse(File.ReadAllText(file));
+            json["levels"] = new JArray(json["levels"][0]);
+            json["levels"][0]["firstSpeed"] = 9.5f;
+            json["tutorialLevel"]["firstSpeed"] = 7.5f;
+            File.WriteAllText(file, json.ToString());
+            Do("click showConfigButton", "click loadConfigButton", "pick " + file, "wait 0.1");
+            Assert.Equal(9.5f, Game.gameConfig.levels[0].firstSpeed);
+            Assert.Equal(8f, Game.gameConfig.levels[1].firstSpeed);
+            Assert.Equal(7.5f, Game.gameConfig.tutorialLevel.firstSpeed);
             NoExceptions();
         }
 
