@@ -508,7 +508,7 @@ public class GameManager : MonoBehaviour
             SaveManager.Instance.UnlockedBadge(0);
             defaultSkin = skinsList.Find(s => s.isDefaultSkin);
 
-            if (string.IsNullOrEmpty(SaveManager.Instance.state.selectedSkinUUID))
+            if (string.IsNullOrEmpty(SaveManager.Instance.state.selectedSkinUUID) || !skinsList.Exists(s => s.UUID == SaveManager.Instance.state.selectedSkinUUID))
             {
                 SaveManager.Instance.SetSelectedSkinUUID(defaultSkin.UUID);
             }
@@ -2713,7 +2713,7 @@ public class GameManager : MonoBehaviour
         }
         else if (result.Length == 8)
         {
-            result = result.Substring(0, 5);
+            result = result.Substring(0, 4);
             result = result.Insert(2, ".") + "M";
         }
 

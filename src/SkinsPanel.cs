@@ -140,10 +140,10 @@ public class SkinsPanel : Panel
 
     private void Update()
     {
-        // Runs only while the ad button is hidden, which for an ad skin means the cooldown panel
-        // is up; once the cooldown passes, SetWatchAdUI shows the button again and this check
-        // stops firing.
-        if (lastViewedSkin.watchAdCount > 0 && !watchAdButton.gameObject.activeSelf)
+        // Runs only for a locked ad skin while the ad button is hidden, which means the cooldown
+        // panel is up; once the cooldown passes, SetWatchAdUI shows the button again and this
+        // check stops firing.
+        if (lastViewedSkin.isLocked && lastViewedSkin.watchAdCount > 0 && !watchAdButton.gameObject.activeSelf)
         {
             // Cooldown is in hours from the last ad stored for this skin, e.g. last ad at 10:00
             // with a cooldown of 4 gives 14:00.
@@ -173,9 +173,8 @@ public class SkinsPanel : Panel
         scrollSnap.StartingScreen = index;
 
         ViewSkin(index);
-        // Selects by the saved UUID, not by index, so when the index fell back to 0 and no skin
-        // matches, Find returns null and SelectSkin throws.
-        SelectSkin(SaveManager.Instance.state.selectedSkinUUID);
+        // Selects the skin at the index, so a fallen-back index selects (and saves) the first skin.
+        SelectSkin(GameManager.Instance.skinsList[index].UUID);
 
         // StartCoroutine fails on an inactive object; when inactive, StartingScreen set above
         // decides the opening screen.

@@ -74,9 +74,20 @@ namespace Game.Tests
                 Assert.DoesNotContain("watchAdButton", Screen());
                 SaveManager.Instance.SetSkinLastAdTime("skin-ads", DateTime.Now.AddHours(-1));
                 Do("wait 0.1");
-                Assert.Contains("[watchAdButton]", Screen());
+                // The third ad unlocks the skin: no more ads are offered for it.
+                Assert.Equal(watched < 3, Screen().Contains("[watchAdButton]"));
             }
             Assert.False(SaveManager.Instance.GetSkinIsLocked("skin-ads"));
+        }
+
+        [Fact]
+        public void ASavedSelectedSkinMissingFromTheListFallsBackToTheDefaultSkin()
+        {
+            Menu(null, s => s.selectedSkinUUID = "skin-removed");
+            Page(0);
+            Assert.Contains("[colorButton5] | [selectButton]", Screen());
+            Assert.Equal("skin-default", Saved.selectedSkinUUID);
+            NoExceptions();
         }
 
         [Fact]
