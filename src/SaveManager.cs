@@ -347,8 +347,8 @@ public class SaveManager : MonoBehaviour
         {
             SkinController foundController = GameManager.Instance.skinsList.Find(x => x.UUID == state.skinStatusList[i].UUID);
             // A locked skin whose controller has a positive watchAdCount does not stop the result;
-            // a UUID with no controller makes foundController null here.
-            if (state.skinStatusList[i].isLocked && foundController.watchAdCount <= 0)
+            // a UUID with no controller is skipped.
+            if (state.skinStatusList[i].isLocked && foundController != null && foundController.watchAdCount <= 0)
             {
                 result = false;
                 break;
@@ -366,7 +366,7 @@ public class SaveManager : MonoBehaviour
             if (state.skinStatusList[i].isLocked)
             {
                 SkinController controller = GameManager.Instance.skinsList.Find(x => x.UUID == state.skinStatusList[i].UUID);
-                if (controller.watchAdCount <= 0)
+                if (controller != null && controller.watchAdCount <= 0)
                 {
                     tempList.Add(controller);
                 }
