@@ -30,7 +30,10 @@ public class CrossPromotionButton : MonoBehaviour
 
     private void OnEnable()
     {
-        TransportLayer.CrossPromotionManager.OnCrossPromotionLoaded += CrossPromotionHandler_OnCrossPromotionSuccess;
+        if(TransportLayer.CrossPromotionManager != null)
+        {
+            TransportLayer.CrossPromotionManager.OnCrossPromotionLoaded += CrossPromotionHandler_OnCrossPromotionSuccess;
+        }
         SessionCounter.OnSessionCountChanged += OnSessionCountChanged;
 
         // There are three cases. An ad that is loaded but not shown slides in. One already shown
@@ -64,7 +67,10 @@ public class CrossPromotionButton : MonoBehaviour
 
     private void OnDisable()
     {
-        TransportLayer.CrossPromotionManager.OnCrossPromotionLoaded -= CrossPromotionHandler_OnCrossPromotionSuccess;
+        if(TransportLayer.CrossPromotionManager != null)
+        {
+            TransportLayer.CrossPromotionManager.OnCrossPromotionLoaded -= CrossPromotionHandler_OnCrossPromotionSuccess;
+        }
         SessionCounter.OnSessionCountChanged -= OnSessionCountChanged;
     }
 
@@ -78,10 +84,15 @@ public class CrossPromotionButton : MonoBehaviour
         if (resultTexture != null)
         {
             // The previous texture is destroyed only when a different one replaces it. Reloading
-            // the same texture keeps it alive.
+            // the same texture keeps it alive. The previous sprite is always replaced, so it is
+            // destroyed.
             if (appIcon.sprite != null && appIcon.sprite.texture != null && appIcon.sprite.texture != resultTexture)
             {
                 Destroy(appIcon.sprite.texture);
+            }
+            if (appIcon.sprite != null)
+            {
+                Destroy(appIcon.sprite);
             }
 
             // A pivot of Vector2.zero is the sprite's bottom-left corner.

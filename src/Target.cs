@@ -12,6 +12,7 @@ public class Target : MonoBehaviour
     public float eatScore;
     public bool isTutorialTarget;
     private float fallAnimTime = 2f;
+    private Sequence fallSequence;
     [HideInInspector] public bool isEaten;
     [HideInInspector] public Transform thisTransform;
     [HideInInspector] public MeshRenderer meshRenderer;
@@ -106,6 +107,7 @@ public class Target : MonoBehaviour
 
     public void OnGameEnded()
     {
+        fallSequence.Kill();
         transform.localPosition = startPosition;
         transform.localRotation = startRotation;
         rgbd.constraints = rigidbodyConstraintsFirst;
@@ -229,7 +231,7 @@ public class Target : MonoBehaviour
                  });
             }
 
-            DOTween.Sequence()
+            fallSequence = DOTween.Sequence()
            .Append(thisTransform.DOLocalMoveY(fallPositionY, fallAnimTime))
            .Join(thisTransform.DOLocalRotate(new Vector3(UnityEngine.Random.Range(-20f, 20f), thisTransform.localEulerAngles.y, UnityEngine.Random.Range(-20f, 20f)), fallAnimTime / 2, RotateMode.Fast))
            .SetEase(Ease.InQuad)

@@ -78,8 +78,8 @@ public class TutorialLines : MonoBehaviour
 
         if (GameManager.Instance.gameState == GameManager.GameState.TUTORIAL)
         {
-            targetIndicator.localPosition = new Vector3(targetIndicator.localPosition.x,
-            currentTarget.meshRenderer.bounds.size.y + 1, targetIndicator.localPosition.z);
+            targetIndicator.localPosition = new Vector3(currentTarget.transform.localPosition.x,
+            currentTarget.meshRenderer.bounds.size.y + 1, currentTarget.transform.localPosition.z);
 
             // Relative yoyo with infinite loops bobs the indicator 1 unit above its start and back
             // every 0.5 s until it is killed.

@@ -236,6 +236,23 @@ namespace Game.Tests
             Assert.False(Logged("StartBiggerPanel_Expired"));
         }
 
+        [Fact]
+        public void SoloRetriedRightAfterAnEatShowsEveryObjectInPlace()
+        {
+            StartAtMenu(Remote(2, 2.8f));
+            AppodealAds.Unity.Api.Appodeal.StandInRewardedVideoLoaded = false;
+            Do("click playButton", "click soloRunButton");
+            Target[] targets = Game.GetCurrentLevel().targetArray;
+            Vector3[] places = targets.Select(t => t.transform.localPosition).ToArray();
+            PlayRound();
+            Assert.Contains(targets, t => t.isEaten);
+            // Retry is tapped as the buttons slide in, while the object eaten last is still falling.
+            Assert.True(WaitUntil(() => UIManager.Instance.timeOutPanel.buttonsRectTransform.anchoredPosition.x < 540f, 3f));
+            Do("click retryFreeModeButton", "wait 2");
+            Assert.All(targets.Select((t, i) => t.meshRenderer.enabled && t.transform.localPosition == places[i]), Assert.True);
+            NoExceptions();
+        }
+
         /// <summary>Eating wins the classic match (a win counts); no play ends it last. Every gap plays offers to start bigger.</summary>
         [Theory]
         [InlineData(true, 2, "1st")]
