@@ -200,6 +200,9 @@ namespace Game.Tests
             string screen = TimeOutScreen();
             Assert.Contains(string.Format("bannerLevelText: %{0:0.0} | completedText: DESTROYED!", share), screen);
             Assert.Contains("[retryFreeModeButton]", screen);
+            // The buttons slide in on their own, not joined to the finished banner sequence.
+            Assert.Equal(0f, UIManager.Instance.timeOutPanel.buttonsRectTransform.anchoredPosition.x);
+            Assert.False(Logged("DOTween:"));
             Assert.Equal(share, Saved.bestFreeModePercentage, 3);
             Assert.Equal(share, Saved.lastFreeModePercentage, 3);
 
@@ -211,18 +214,6 @@ namespace Game.Tests
             Assert.Equal(share, Saved.bestFreeModePercentage, 3);
             Assert.Equal(0f, Saved.lastFreeModePercentage);
             NoExceptions();
-        }
-
-        [Fact]
-        public void SoloRoundEndSlidesTheButtonsInWithoutADOTweenWarning()
-        {
-            StartAtMenu(Remote(2, 5f));
-            AppodealAds.Unity.Api.Appodeal.StandInRewardedVideoLoaded = false;
-            Do("click playButton", "click soloRunButton");
-            Assert.True(WaitUntil(() => Top == Panel.Type.TimeOut, 10f));
-            TimeOutScreen();
-            Assert.Equal(0f, UIManager.Instance.timeOutPanel.buttonsRectTransform.anchoredPosition.x);
-            Assert.False(Logged("DOTween:"));
         }
 
         [Fact]
