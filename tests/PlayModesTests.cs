@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Elimination, solo run and classic (JOBS 4–6) and the play rules they rest on (issue 4).</summary>
+    /// <summary>Elimination, solo run and classic, and the play rules they rest on.</summary>
     public class PlayModesTests : GameTest
     {
         /// <summary>A remote settings file, as the game's own remote config path reads it: short rounds.</summary>
