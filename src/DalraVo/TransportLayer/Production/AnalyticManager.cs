@@ -72,17 +72,17 @@ namespace DalraVo.TransportLayer.Production
         {
             if(isEnabled && isInitialized)
             {
-                foreach (var item in platforms)
+                foreach (var platform in platforms)
                 {
-                    if (item == AnalyticPlatform.GameAnalytics)
+                    if (platform == AnalyticPlatform.GameAnalytics)
                     {
                         gameAnalyticsHandler.SendEvent(eventName);
                     }
-                    else if (item == AnalyticPlatform.Facebook)
+                    else if (platform == AnalyticPlatform.Facebook)
                     {
                         facebookAnalyticsHandler.SendEvent(eventName);
                     }
-                    else if (item == AnalyticPlatform.Firebase)
+                    else if (platform == AnalyticPlatform.Firebase)
                     {
                         firebaseAnalyticsHandler.SendEvent(eventName);
                     }
