@@ -486,7 +486,7 @@ public class TimeOutPanel : Panel
                 {
                     panelSequence.Join(eliminatedTextRectTransform.DOScale(textScaleUpValue, scaleUpAnimTime))
                         .Join(eliminatedText.DOFade(1.0f, scaleUpAnimTime / 2.0f))
-                        .Join(eliminatedTextRectTransform.DOScale(1.0f, scaleDownAnimTime).SetDelay((float)scaleUpAnimTime * 3.0f / 2.0f));
+                        .Join(eliminatedTextRectTransform.DOScale(1.0f, scaleDownAnimTime).SetDelay(scaleUpAnimTime * 3.0f / 2.0f));
                 }
 
                 // Each mode decides here whether a popup takes over. Whenever a skin or offer
