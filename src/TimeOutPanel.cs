@@ -725,13 +725,13 @@ public class TimeOutPanel : Panel
     public void DisableEmptyLeaderboardPosition(int aliveSnakeCount)
     {
         SetActiveAllLeaderboardPositioItems(false);
-        float tempOffsetValue = inGameLeaderboardItemMinSizeX;
+        float itemSizeX = inGameLeaderboardItemMinSizeX;
         // Five or fewer snakes get 190-wide slots. More than five get 126-wide slots so they fit
         // on one row.
         if (aliveSnakeCount <= 5)
-            tempOffsetValue = inGameLeaderboardItemMaxSizeX;
+            itemSizeX = inGameLeaderboardItemMaxSizeX;
         tempSizeDelta = leaderboardPositionRectTransformArray[0].sizeDelta;
-        tempSizeDelta.x = tempOffsetValue;
+        tempSizeDelta.x = itemSizeX;
         for (int i = 0; i < aliveSnakeCount; i++)
         {
             leaderboardPositionRectTransformArray[i].sizeDelta = tempSizeDelta;
