@@ -264,8 +264,8 @@ public class TimeOutPanel : Panel
         
                 // Failure means the player's placement is past the snakes still standing. For
                 // example, with 8 listed and 3 eliminated, placement 6 or worse fails. The same
-                // test is repeated at 416 to show the eliminated text, and at 523 through
-                // isFailedOnClassic.
+                // test is repeated in StartPanelAnim to show the eliminated text, and in
+                // ContinuePanelSequence through isFailedOnClassic.
                 if (GameManager.Instance.playerPlacement > (GameManager.Instance.listedIds.Count - GameManager.Instance.eliminatedSnakeCount))
                 {
                     isFailedOnClassic = true;
