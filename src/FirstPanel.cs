@@ -18,7 +18,7 @@ public class FirstPanel : Panel
             GameManager.Instance.StartTutorial();
             // Uses the first configured banner unit, so that list must not be empty.
             TransportLayer.AdManager.CreateBanner(TransportLayer.MoPubAdManagerConfig.BannerAdUnits[0].id, AdPosition.BottomCenter, BannerType.Size320x50);
-            AnalyticUtility.SendEvent("UI_Button_FirstMenu_Play", new AnalyticPlatform[1]);
+            AnalyticUtility.SendEvent("UI_Button_FirstMenu_Play", AnalyticPlatform.GameAnalytics);
             AnalyticUtility.LogUI_ButtonEvent("FirstMenu", "Play");
         });
 

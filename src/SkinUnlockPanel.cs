@@ -34,7 +34,7 @@ public class SkinUnlockPanel : Panel
             // Called again on continue, with lastSkinUnlockIsPopup passed through to it.
             GameManager.Instance.CheckAndShowSkinUnlocked(GameManager.Instance.lastSkinUnlockIsPopup);
 
-            AnalyticUtility.SendEvent("UI_Button_SkinUnlocked_Continue", default(AnalyticPlatform));
+            AnalyticUtility.SendEvent("UI_Button_SkinUnlocked_Continue", AnalyticPlatform.GameAnalytics);
             AnalyticUtility.LogUI_ButtonEvent("SkinUnlocked", "Continue");
         });
     }

@@ -54,42 +54,42 @@ public class SkinsPanel : Panel
         exitButton.onClick.AddListener(() =>
         {
             UIManager.Instance.ReturnToPreviousPanel();
-            AnalyticUtility.SendEvent("UI_Button_SkinsPanel_Exit", default(AnalyticPlatform));
+            AnalyticUtility.SendEvent("UI_Button_SkinsPanel_Exit", AnalyticPlatform.GameAnalytics);
             AnalyticUtility.LogUI_ButtonEvent("SkinsPanel", "Exit");
         });
 
         selectButton.onClick.AddListener(() =>
         {
             SelectSkin(lastViewedSkin.UUID);
-            AnalyticUtility.SendEvent("UI_Button_SkinsPanel_Select", default(AnalyticPlatform));
+            AnalyticUtility.SendEvent("UI_Button_SkinsPanel_Select", AnalyticPlatform.GameAnalytics);
             AnalyticUtility.LogUI_ButtonEvent("SkinsPanel", "Select");
         });
 
         facebookButton.onClick.AddListener(() =>
         {
             GameManager.Instance.LikeFacebook();
-            AnalyticUtility.SendEvent("UI_Button_SkinsPanel_Facebook", default(AnalyticPlatform));
+            AnalyticUtility.SendEvent("UI_Button_SkinsPanel_Facebook", AnalyticPlatform.GameAnalytics);
             AnalyticUtility.LogUI_ButtonEvent("SkinsPanel", "Facebook");
         });
 
         twitterButton.onClick.AddListener(() =>
         {
             GameManager.Instance.FollowTwitter(1);
-            AnalyticUtility.SendEvent("UI_Button_SkinsPanel_Twitter", default(AnalyticPlatform));
+            AnalyticUtility.SendEvent("UI_Button_SkinsPanel_Twitter", AnalyticPlatform.GameAnalytics);
             AnalyticUtility.LogUI_ButtonEvent("SkinsPanel", "Twitter");
         });
 
         instagramButton.onClick.AddListener(() =>
         {
             GameManager.Instance.FollowInstagram();
-            AnalyticUtility.SendEvent("UI_Button_SkinsPanel_Instagram", default(AnalyticPlatform));
+            AnalyticUtility.SendEvent("UI_Button_SkinsPanel_Instagram", AnalyticPlatform.GameAnalytics);
             AnalyticUtility.LogUI_ButtonEvent("SkinsPanel", "Instagram");
         });
 
         youtubeButton.onClick.AddListener(() =>
         {
             GameManager.Instance.SubscribeYoutube();
-            AnalyticUtility.SendEvent("UI_Button_SkinsPanel_Youtube", default(AnalyticPlatform));
+            AnalyticUtility.SendEvent("UI_Button_SkinsPanel_Youtube", AnalyticPlatform.GameAnalytics);
             AnalyticUtility.LogUI_ButtonEvent("SkinsPanel", "Youtube");
         });
 
@@ -103,7 +103,7 @@ public class SkinsPanel : Panel
             else {
                 ShowFailedToLoad();
             }
-            AnalyticUtility.SendEvent("UI_Button_SkinsPanel_Try", default(AnalyticPlatform));
+            AnalyticUtility.SendEvent("UI_Button_SkinsPanel_Try", AnalyticPlatform.GameAnalytics);
             AnalyticUtility.LogUI_ButtonEvent("SkinsPanel", "Try");
         });
 
@@ -116,14 +116,14 @@ public class SkinsPanel : Panel
             else {
                 ShowFailedToLoad();
             }
-            AnalyticUtility.SendEvent("UI_Button_SkinsPanel_WatchAd", default(AnalyticPlatform));
+            AnalyticUtility.SendEvent("UI_Button_SkinsPanel_WatchAd", AnalyticPlatform.GameAnalytics);
             AnalyticUtility.LogUI_ButtonEvent("SkinsPanel", "WatchAd");
         });
 
         closePanelButton.onClick.AddListener(() =>
         {
             UIManager.Instance.ReturnToPreviousPanel();
-            AnalyticUtility.SendEvent("UI_Button_SkinsPanel_Exit", default(AnalyticPlatform));
+            AnalyticUtility.SendEvent("UI_Button_SkinsPanel_Exit", AnalyticPlatform.GameAnalytics);
             AnalyticUtility.LogUI_ButtonEvent("SkinsPanel", "Exit");
         });
     }

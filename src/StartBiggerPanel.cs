@@ -25,7 +25,7 @@ public class StartBiggerPanel : Panel
             // time.
             KillStartBiggerCountdownTweens();
             Close();
-            AnalyticUtility.SendEvent("UI_Button_StartBiggerPanel_Close", new AnalyticPlatform[1]);
+            AnalyticUtility.SendEvent("UI_Button_StartBiggerPanel_Close", AnalyticPlatform.GameAnalytics);
             AnalyticUtility.LogUI_ButtonEvent("StartBiggerPanel", "Close");
         });
         watchButton.onClick.AddListener(() =>
@@ -34,7 +34,7 @@ public class StartBiggerPanel : Panel
             // The empty panel replaces this one while the ad plays.
             UIManager.Instance.ShowPanel(Panel.Type.Empty);
             AdsManager.Instance.showRewardVideo("startBigger");
-            AnalyticUtility.SendEvent("UI_Button_StartBiggerPanel_Watch", new AnalyticPlatform[1]);
+            AnalyticUtility.SendEvent("UI_Button_StartBiggerPanel_Watch", AnalyticPlatform.GameAnalytics);
             AnalyticUtility.LogUI_ButtonEvent("StartBiggerPanel", "Watch");
         });
     }
@@ -73,7 +73,7 @@ public class StartBiggerPanel : Panel
         // The fill drains over 7.5 s; when empty it ends the pulse and closes as a decline.
         startBiggerCountdownTween = snakesImage.DOFillAmount(0, 7.5f).SetEase(Ease.Linear).OnComplete(() =>
         {
-            AnalyticUtility.SendEvent("UI_Button_StartBiggerPanel_Expired", new AnalyticPlatform[1]);
+            AnalyticUtility.SendEvent("UI_Button_StartBiggerPanel_Expired", AnalyticPlatform.GameAnalytics);
             AnalyticUtility.LogUI_ButtonEvent("StartBiggerPanel", "Expired");
             startBiggerSnakesBeatSequence.Kill();
             Close();

@@ -47,7 +47,7 @@ public class TimeOutPanel : Panel
         {
             KillPanelSequence();
             GameManager.Instance.CloseTimeOutPanelForNextLevel();
-            AnalyticUtility.SendEvent("UI_Button_LevelCompleted_NextLevel", new AnalyticPlatform[1]);
+            AnalyticUtility.SendEvent("UI_Button_LevelCompleted_NextLevel", AnalyticPlatform.GameAnalytics);
             AnalyticUtility.LogUI_ButtonEvent("LevelCompleted", "NextLevel");
             // If a badge was offered and the flag is now false, this was the last chance, so
             // moving on drops that badge quest.
@@ -57,7 +57,7 @@ public class TimeOutPanel : Panel
         claimBadgeButton.onClick.AddListener(() =>
         {
             KillPanelSequence();
-            AnalyticUtility.SendEvent("UI_Button_LevelCompleted_ClaimBadge", new AnalyticPlatform[1]);
+            AnalyticUtility.SendEvent("UI_Button_LevelCompleted_ClaimBadge", AnalyticPlatform.GameAnalytics);
             AnalyticUtility.LogUI_ButtonEvent("LevelCompleted", "ClaimBadge");
             // An empty panel covers the screen while the rewarded video plays.
             UIManager.Instance.ShowPanel(Panel.Type.Empty);
@@ -66,14 +66,14 @@ public class TimeOutPanel : Panel
         menuButton.onClick.AddListener(() =>
         {
             KillPanelSequence();
-            AnalyticUtility.SendEvent("UI_Button_LevelCompleted_MainMenu", new AnalyticPlatform[1]);
+            AnalyticUtility.SendEvent("UI_Button_LevelCompleted_MainMenu", AnalyticPlatform.GameAnalytics);
             AnalyticUtility.LogUI_ButtonEvent("LevelCompleted", "MainMenu");
             GameManager.Instance.GameOver(true, true);
         });
         retryFreeModeButton.onClick.AddListener(() =>
         {
             KillPanelSequence();
-            AnalyticUtility.SendEvent("UI_Button_LevelCompleted_FreeModeRetry", new AnalyticPlatform[1]);
+            AnalyticUtility.SendEvent("UI_Button_LevelCompleted_FreeModeRetry", AnalyticPlatform.GameAnalytics);
             AnalyticUtility.LogUI_ButtonEvent("LevelCompleted", "FreeModeRetry");
             GameManager.Instance.RetryFreeMode();
         });
@@ -82,8 +82,8 @@ public class TimeOutPanel : Panel
             KillPanelSequence();
             // The give-up event is sent twice, once tagged with the current level and once
             // untagged.
-            AnalyticUtility.SendEvent("UI_Button_LevelCompleted_GiveUp_Level" + GameManager.Instance.currentLevelCount, new AnalyticPlatform[1]);
-            AnalyticUtility.SendEvent("UI_Button_LevelCompleted_GiveUp", new AnalyticPlatform[1]);
+            AnalyticUtility.SendEvent("UI_Button_LevelCompleted_GiveUp_Level" + GameManager.Instance.currentLevelCount, AnalyticPlatform.GameAnalytics);
+            AnalyticUtility.SendEvent("UI_Button_LevelCompleted_GiveUp", AnalyticPlatform.GameAnalytics);
             AnalyticUtility.LogUI_ButtonEvent("LevelCompleted", "GiveUp");
             GameManager.Instance.GameOver(true, true);
         });
