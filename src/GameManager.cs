@@ -1592,7 +1592,7 @@ public class GameManager : MonoBehaviour
                                 mandatoryGiveUpSnakeCount = GetSpawnHumanCount() - gameConfig.levelConfigList.Count;
                             }
 
-                            int tempCount = GetSpawnHumanCount() - mandatoryGiveUpSnakeCount;
+                            int eligibleCount = GetSpawnHumanCount() - mandatoryGiveUpSnakeCount;
                             for (int i = 0; i < gameConfig.levelConfigList.Count; i++)
                             {
                                 betterAISettingsOfLevels[i] = (BetterAISetting) Random.Range(0, 3);
@@ -1613,41 +1613,41 @@ public class GameManager : MonoBehaviour
 
                             // Hands out failLevelId, the round at which an AI loses, walking
                             // snakeList from the front. Each round takes a random batch of up to
-                            // totalDivided + 1 snakes, and only the first tempCount snakes are
+                            // totalDivided + 1 snakes, and only the first eligibleCount snakes are
                             // eligible. For example 5 eligible snakes and 4 rounds give
                             // totalDivided = 5 / 3 = 1, so each later round takes 0..2 snakes. The
                             // first two rounds, and every round in early sessions, take exactly
                             // one.
                             int startIndex = 0;
-                            int lastIndex = tempCount - 1;
-                            int tempMinInt = 0;
-                            int totalDivided = tempCount;
+                            int lastIndex = eligibleCount - 1;
+                            int minBatchSize = 0;
+                            int totalDivided = eligibleCount;
                             if (gameConfig.levelConfigList.Count > 1)
                             {
-                                totalDivided = tempCount / (gameConfig.levelConfigList.Count - 1);
+                                totalDivided = eligibleCount / (gameConfig.levelConfigList.Count - 1);
                             }
 
-                            int tempMaxInt = totalDivided + 1;
+                            int maxBatchSize = totalDivided + 1;
                             int levelIndex = 0;
                             for (; levelIndex < gameConfig.levelConfigList.Count; levelIndex++)
                             {
-                                int tempIntMin;
-                                int tempIntMax;
+                                int levelMinBatchSize;
+                                int levelMaxBatchSize;
                                 if (SessionCounter.SessionCount <= 3 || levelIndex < 2)
                                 {
-                                    tempIntMin = 1;
-                                    tempIntMax = 1;
+                                    levelMinBatchSize = 1;
+                                    levelMaxBatchSize = 1;
                                 }
                                 else
                                 {
-                                    tempIntMin = tempMinInt;
-                                    tempIntMax = tempMaxInt;
+                                    levelMinBatchSize = minBatchSize;
+                                    levelMaxBatchSize = maxBatchSize;
                                 }
 
-                                int randInt = Random.Range(tempIntMin, tempIntMax + 1);
-                                if (randInt > 0)
+                                int batchSize = Random.Range(levelMinBatchSize, levelMaxBatchSize + 1);
+                                if (batchSize > 0)
                                 {
-                                    for (int j = startIndex, lastJ = startIndex + randInt - 1; j <= lastJ; j++)
+                                    for (int j = startIndex, lastJ = startIndex + batchSize - 1; j <= lastJ; j++)
                                     {
                                         if (j > lastIndex || startIndex >= snakeList.Count)
                                         {
@@ -1658,14 +1658,14 @@ public class GameManager : MonoBehaviour
                                         startIndex++;
                                     }
 
-                                    tempCount -= randInt;
+                                    eligibleCount -= batchSize;
                                 }
                             }
 
                             // Eligible snakes left over after every round had its batch are set to
                             // fail in the second-to-last round, or later if the loop index is
                             // higher.
-                            if (tempCount > 0)
+                            if (eligibleCount > 0)
                             {
                                 for (int i = startIndex; i <= lastIndex; i++)
                                 {
