@@ -1567,9 +1567,9 @@ public class GameManager : MonoBehaviour
                     for (int i = 0; i < snakeList.Count; i++)
                     {
                         tempSnake = snakeList[i];
-                        int ind = Random.Range(i, snakeList.Count);
-                        snakeList[i] = snakeList[ind];
-                        snakeList[ind] = tempSnake;
+                        int randIndex = Random.Range(i, snakeList.Count);
+                        snakeList[i] = snakeList[randIndex];
+                        snakeList[randIndex] = tempSnake;
                     }
 
                     if (startGameType == StartGameType.CLASSIC)
@@ -1718,7 +1718,7 @@ public class GameManager : MonoBehaviour
                             snakeList[i].enemyBrain.failLevelId = 1000000;
                         }
 
-                        int broughtSnakeLevel = 0;
+                        int betterSnakeCount = 0;
 
                         // A random BetterAISetting: NONE, SINGLE or DOUBLE. The int cast relies on
                         // the enum's declaration order, 0..2.
@@ -1726,20 +1726,20 @@ public class GameManager : MonoBehaviour
                         if (GetSpawnHumanCount() > 0 && betterAISettingsOfLevels[0] != BetterAISetting.NONE)
                         {
                             snakeList[0].enemyBrain.isFirstBetter = true;
-                            broughtSnakeLevel++;
+                            betterSnakeCount++;
                         }
 
                         if (GetSpawnHumanCount() > 1 && betterAISettingsOfLevels[0] == BetterAISetting.DOUBLE)
                         {
                             snakeList[1].enemyBrain.isSecondBetter = true;
-                            broughtSnakeLevel++;
+                            betterSnakeCount++;
                         }
 
                         // In one-level mode every AI first gets an unreachable failLevelId.
                         // Exactly one AI after the "better" ones is then set to fail at level 0,
                         // which makes it the designated loser.
-                        int count = 1;
-                        for (int j = broughtSnakeLevel, i = 0; i < count; j++, i++)
+                        int loserCount = 1;
+                        for (int j = betterSnakeCount, i = 0; i < loserCount; j++, i++)
                         {
                             if (j < snakeList.Count)
                             {
