@@ -120,9 +120,9 @@ public class SaveManager : MonoBehaviour
         Save();
     }
 
-    public void SetFirstPlay(bool setBool)
+    public void SetFirstPlay(bool isFirstPlay)
     {
-        state.isFirstPlay = setBool;
+        state.isFirstPlay = isFirstPlay;
         Save();
     }
 
@@ -360,7 +360,7 @@ public class SaveManager : MonoBehaviour
 
     public SkinController GetRandomLockedSkinController()
     {
-        List<SkinController> tempList = new List<SkinController>();
+        List<SkinController> lockedSkinControllers = new List<SkinController>();
         for (int i = 0; i < state.skinStatusList.Count; i++)
         {
             if (state.skinStatusList[i].isLocked)
@@ -368,15 +368,15 @@ public class SaveManager : MonoBehaviour
                 SkinController controller = GameManager.Instance.skinsList.Find(x => x.UUID == state.skinStatusList[i].UUID);
                 if (controller != null && controller.watchAdCount <= 0)
                 {
-                    tempList.Add(controller);
+                    lockedSkinControllers.Add(controller);
                 }
             }
         }
-        if (tempList.Count > 0)
+        if (lockedSkinControllers.Count > 0)
         {
-            // Range with int arguments excludes the upper bound, so skinId is a valid index.
-            int skinId = UnityEngine.Random.Range(0, tempList.Count);
-            return tempList[skinId];
+            // Range with int arguments excludes the upper bound, so randomIndex is a valid index.
+            int randomIndex = UnityEngine.Random.Range(0, lockedSkinControllers.Count);
+            return lockedSkinControllers[randomIndex];
         }
         else
         {
