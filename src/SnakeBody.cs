@@ -22,7 +22,7 @@ public class SnakeBody : MonoBehaviour
 
     private int fixedUpdateCount;
     private float gapTime;
-    private int tempIndex;
+    private int gapDelayCount;
 
 
     void Awake()
@@ -41,10 +41,10 @@ public class SnakeBody : MonoBehaviour
     /// Assumes the Snake component sits on the parent's first child, and that for orderIndex above
     /// 0 the segment ahead is already in bodyParts.
     /// </summary>
-    public void SetBodyPart(int orderIndex, int tempIndex, bool isFakeBodyPart, bool isNew = true)
+    public void SetBodyPart(int orderIndex, int gapDelayCount, bool isFakeBodyPart, bool isNew = true)
     {
         mySnake = thisTransform.parent.GetChild(0).GetComponent<Snake>();
-        // The collider stays off until the segment has waited out its tempIndex gaps, so a new
+        // The collider stays off until the segment has waited out its gapDelayCount gaps, so a new
         // segment does not collide at spawn.
         thisCollider.enabled = false;
         fixedUpdateCount = 0;
@@ -54,7 +54,7 @@ public class SnakeBody : MonoBehaviour
         startPosition = thisTransform.localPosition;
 
         myOrder = orderIndex;
-        this.tempIndex = tempIndex;
+        this.gapDelayCount = gapDelayCount;
         if (myOrder == 0)
         {
             isHead = true;
@@ -92,9 +92,9 @@ public class SnakeBody : MonoBehaviour
     {
         // Scale shrinks linearly with level inside the current level band: first scale 1, three
         // levels past start, difference 0.05 gives 0.85.
-        float tempFloat = mySnake.tempLevel.firstScale - (mySnake.currentLevel - mySnake.tempLevel.startLevel) * mySnake.tempLevel.snakeBodyScaleDifference;
+        float scale = mySnake.tempLevel.firstScale - (mySnake.currentLevel - mySnake.tempLevel.startLevel) * mySnake.tempLevel.snakeBodyScaleDifference;
 
-        thisTransform.localScale = Vector3.one * tempFloat;
+        thisTransform.localScale = Vector3.one * scale;
         // Keeps the segment at the head's height after rescaling.
         thisTransform.localPosition = new Vector3(thisTransform.localPosition.x, mySnake.thisTransform.localPosition.y, thisTransform.localPosition.z);
     }
@@ -120,13 +120,13 @@ public class SnakeBody : MonoBehaviour
 
                 if (isFakeBodyPart)
                 {
-                    // A fake segment removes itself once it has lived tempIndex gaps.
-                    if (fixedUpdateCount >= tempIndex)
+                    // A fake segment removes itself once it has lived gapDelayCount gaps.
+                    if (fixedUpdateCount >= gapDelayCount)
                     {
                         mySnake.RemoveBodyPart(gameObject, myOrder);
                     }
                 }
-                else if (fixedUpdateCount >= tempIndex + 1)
+                else if (fixedUpdateCount >= gapDelayCount + 1)
                 {
                     if (mySnake.isGhost && !skinCubeRenderer.enabled)
                     {
