@@ -22,7 +22,7 @@ public class ConfigManager : MonoBehaviour
     public RuntimeInspectorNamespace.RuntimeHierarchy runtimeHierarchy;
     public RuntimeInspectorNamespace.RuntimeInspector runtimeInspector;
 
-    private GameManager.GameConfigs tempGameConfig;
+    private GameManager.GameConfigs loadedGameConfig;
     private GameManager.GameConfigs gameConfigObject;
     private static string IsLoadedPrefKey = "IsLoadedConfig";
     private static string LoadedFilePathPrefKey = "LoadedFilePathConfig";
@@ -107,7 +107,7 @@ public class ConfigManager : MonoBehaviour
     /// </summary>
     public void LoadFromFileComponentFields()
     {
-        tempGameConfig = JsonUtility.FromJson<GameManager.GameConfigs>(File.ReadAllText(PlayerPrefs.GetString(LoadedFilePathPrefKey)));
+        loadedGameConfig = JsonUtility.FromJson<GameManager.GameConfigs>(File.ReadAllText(PlayerPrefs.GetString(LoadedFilePathPrefKey)));
 
         var gameConfigType = gameConfigObject.GetType();
         FieldInfo[] gameConfigFields = gameConfigType.GetFields();
@@ -115,11 +115,11 @@ public class ConfigManager : MonoBehaviour
         {
             if (gameConfigField.FieldType == typeof(int) || gameConfigField.FieldType == typeof(float) || gameConfigField.FieldType == typeof(bool))
             {
-                gameConfigField.SetValue(gameConfigObject, gameConfigField.GetValue(tempGameConfig));
+                gameConfigField.SetValue(gameConfigObject, gameConfigField.GetValue(loadedGameConfig));
             }
         }
 
-        for (int index = 0; index < gameConfigObject.levels.Length && index < tempGameConfig.levels.Length; index++)
+        for (int index = 0; index < gameConfigObject.levels.Length && index < loadedGameConfig.levels.Length; index++)
         {
             var levelType = gameConfigObject.levels[index].GetType();
             FieldInfo[] levelFields = levelType.GetFields();
@@ -127,7 +127,7 @@ public class ConfigManager : MonoBehaviour
             {
                 if (levelField.FieldType == typeof(int) || levelField.FieldType == typeof(float) || levelField.FieldType == typeof(bool))
                 {
-                    levelField.SetValue(gameConfigObject.levels[index], levelField.GetValue(tempGameConfig.levels[index]));
+                    levelField.SetValue(gameConfigObject.levels[index], levelField.GetValue(loadedGameConfig.levels[index]));
                 }
             }
         }
@@ -138,13 +138,13 @@ public class ConfigManager : MonoBehaviour
         {
             if (tutorialLevelField.FieldType == typeof(int) || tutorialLevelField.FieldType == typeof(float) || tutorialLevelField.FieldType == typeof(bool))
             {
-                tutorialLevelField.SetValue(gameConfigObject.tutorialLevel, tutorialLevelField.GetValue(tempGameConfig.tutorialLevel));
+                tutorialLevelField.SetValue(gameConfigObject.tutorialLevel, tutorialLevelField.GetValue(loadedGameConfig.tutorialLevel));
             }
         }
 
         // Copies only up to the shorter of the two quest lists. Extra quests on either side are
         // left unchanged.
-        for (int index = 0; index < gameConfigObject.badgeQuestList.Count && index < tempGameConfig.badgeQuestList.Count; index++)
+        for (int index = 0; index < gameConfigObject.badgeQuestList.Count && index < loadedGameConfig.badgeQuestList.Count; index++)
         {
             var badgeQuestType = gameConfigObject.badgeQuestList[index].GetType();
             FieldInfo[] badgeQuestFields = badgeQuestType.GetFields();
@@ -152,7 +152,7 @@ public class ConfigManager : MonoBehaviour
             {
                 if (badgeQuestField.FieldType == typeof(int) || badgeQuestField.FieldType == typeof(float) || badgeQuestField.FieldType == typeof(bool))
                 {
-                    badgeQuestField.SetValue(gameConfigObject.badgeQuestList[index], badgeQuestField.GetValue(tempGameConfig.badgeQuestList[index]));
+                    badgeQuestField.SetValue(gameConfigObject.badgeQuestList[index], badgeQuestField.GetValue(loadedGameConfig.badgeQuestList[index]));
                 }
             }
         }
