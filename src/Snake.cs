@@ -525,7 +525,7 @@ public class Snake : MonoBehaviour
         }
     }
 
-    private void AddBodyPart(Vector3 localPosition, int tempIndex)
+    private void AddBodyPart(Vector3 localPosition, int gapDelayCount)
     {
         GameObject part = PoolManager.Instance.Spawn(GameManager.BodyPartPoolName, rootTransform);
         part.transform.localPosition = localPosition;
@@ -539,7 +539,7 @@ public class Snake : MonoBehaviour
         }
 
         bodyParts.Add(snakeBody);
-        snakeBody.SetBodyPart(bodyParts.Count - 1, tempIndex, false);
+        snakeBody.SetBodyPart(bodyParts.Count - 1, gapDelayCount, false);
         if (isGhost)
         {
             snakeBody.SetGhostScale();
