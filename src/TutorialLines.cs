@@ -206,7 +206,7 @@ public class TutorialLines : MonoBehaviour
             {
                 SaveManager.Instance.SkipTutorial();
 
-                AnalyticUtility.SendEvent("GD_Player_Tutorial_Skipped", new AnalyticPlatform[1]);
+                AnalyticUtility.SendEvent("GD_Player_Tutorial_Skipped", AnalyticPlatform.GameAnalytics);
                 AnalyticUtility.LogGD_PlayerEvent("Tutorial", "Skipped");
             }
             else
@@ -214,7 +214,7 @@ public class TutorialLines : MonoBehaviour
                 // The play time is saved only for a completed run, not for a skipped one.
                 SaveManager.Instance.SetTutorialTime(tutorialTime);
 
-                AnalyticUtility.SendEvent("GD_Player_Tutorial_Completed", new AnalyticPlatform[1]);
+                AnalyticUtility.SendEvent("GD_Player_Tutorial_Completed", AnalyticPlatform.GameAnalytics);
                 AnalyticUtility.LogGD_PlayerEvent("Tutorial", "Completed");
             }
 
