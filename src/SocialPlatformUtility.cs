@@ -24,11 +24,11 @@ public class SocialPlatformUtility : MonoBehaviour
         {
             return new Dictionary<string, long>()
             {
-                { MaxLevelLeaderboardID, (long)SaveManager.Instance.state.bestLevel},
-                { ScoreLeaderboardID, (long)SaveManager.Instance.state.bestScore},
-                {VersusWinsLeaderboardID , (long)SaveManager.Instance.state.totalWinsCount },
+                { MaxLevelLeaderboardID, SaveManager.Instance.state.bestLevel},
+                { ScoreLeaderboardID, SaveManager.Instance.state.bestScore},
+                {VersusWinsLeaderboardID , SaveManager.Instance.state.totalWinsCount },
                 { SoloPercentageLeaderboardID, (long)(SaveManager.Instance.state.bestFreeModePercentage * 100) },
-                { ClassicWinsLeaderboardID , (long)SaveManager.Instance.state.totalWinsInClassicMode }
+                { ClassicWinsLeaderboardID , SaveManager.Instance.state.totalWinsInClassicMode }
             };
         }
     }
