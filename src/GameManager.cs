@@ -313,7 +313,7 @@ public class GameManager : MonoBehaviour
     private int playerSpawnIndex;
 
     private Level currentLevel;
-    private SkinController tempSkinController;
+    private SkinController rivalSkin;
     private Snake tempSnake;
     private Vector3 spawnPosition;
     private Quaternion spawnRotation;
@@ -853,9 +853,9 @@ public class GameManager : MonoBehaviour
             pNames.Add(lines[ctr]);
         }
 
-        int index = 4;
-        player.transform.position = GetRandomCameraMenuPos(index);
-        cameraController.ResetZoom(index);
+        int menuLevelIndex = 4;
+        player.transform.position = GetRandomCameraMenuPos(menuLevelIndex);
+        cameraController.ResetZoom(menuLevelIndex);
 
         isRated = (PlayerPrefs.GetInt("GameRated", 0) != 0);
 
@@ -1189,13 +1189,13 @@ public class GameManager : MonoBehaviour
                 // five entries, or the pick can exceed the array, and that the excluded index is
                 // one of 0..4, or the loop could never end.
                 currentlevelId = gameConfig.levels.Length - 1;
-                int random = Random.Range(0, 5);
-                while (random == currentlevelId)
+                int randomLevelId = Random.Range(0, 5);
+                while (randomLevelId == currentlevelId)
                 {
-                    random = Random.Range(0, 5);
+                    randomLevelId = Random.Range(0, 5);
                 }
 
-                currentlevelId = random;
+                currentlevelId = randomLevelId;
                 currentLevel = gameConfig.levels[currentlevelId];
                 for (int i = 0; i < gameConfig.levels.Length; i++)
                 {
@@ -1404,16 +1404,16 @@ public class GameManager : MonoBehaviour
                         avaliableSkinList.Remove(defaultSkin);
                     }
 
-                    tempSkinController = avaliableSkinList[Random.Range(0, avaliableSkinList.Count)];
+                    rivalSkin = avaliableSkinList[Random.Range(0, avaliableSkinList.Count)];
 
                     // Rerolls until the rival's skin differs from the saved selection. This never
                     // ends if that skin is the only one left in the list.
-                    while (tempSkinController.UUID == SaveManager.Instance.state.selectedSkinUUID)
+                    while (rivalSkin.UUID == SaveManager.Instance.state.selectedSkinUUID)
                     {
-                        tempSkinController = avaliableSkinList[Random.Range(0, avaliableSkinList.Count)];
+                        rivalSkin = avaliableSkinList[Random.Range(0, avaliableSkinList.Count)];
                     }
 
-                    tempSnake.SetSnakeSkin(tempSkinController, 0);
+                    tempSnake.SetSnakeSkin(rivalSkin, 0);
 
                     // A failLevelId no round can reach keeps the head-to-head rival from giving
                     // up.
