@@ -1103,7 +1103,7 @@ public class GameManager : MonoBehaviour
 
     public void StartGame(int webStartInt)
     {
-        if (webStartInt == 0)
+        if (webStartInt == (int) WebStart.MAIN_MENU)
         {
             StartGame(0, StartGameType.CLASSIC);
         }
