@@ -1031,11 +1031,11 @@ public class GameManager : MonoBehaviour
 
     private void SendSocialPlatformEventsForElimination()
     {
-        TransportLayer.SocialPlatformManager.ReportScore((long) player.score,
+        TransportLayer.SocialPlatformManager.ReportScore(player.score,
             SocialPlatformUtility.ScoreLeaderboardID);
-        TransportLayer.SocialPlatformManager.ReportScore((long) SaveManager.Instance.state.bestLevel,
+        TransportLayer.SocialPlatformManager.ReportScore(SaveManager.Instance.state.bestLevel,
             SocialPlatformUtility.MaxLevelLeaderboardID);
-        TransportLayer.SocialPlatformManager.ReportScore((long) SaveManager.Instance.state.totalWinsCount,
+        TransportLayer.SocialPlatformManager.ReportScore(SaveManager.Instance.state.totalWinsCount,
             SocialPlatformUtility.VersusWinsLeaderboardID);
     }
 
@@ -1048,7 +1048,7 @@ public class GameManager : MonoBehaviour
 
     private void SendSocialPlatformEventsForClassicMode()
     {
-        TransportLayer.SocialPlatformManager.ReportScore((long) SaveManager.Instance.state.totalWinsInClassicMode,
+        TransportLayer.SocialPlatformManager.ReportScore(SaveManager.Instance.state.totalWinsInClassicMode,
             SocialPlatformUtility.ClassicWinsLeaderboardID);
     }
 
