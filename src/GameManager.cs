@@ -321,7 +321,7 @@ public class GameManager : MonoBehaviour
     private InGameLeaderboardItem tempLeaderboardItem;
 
     private int max, maxIndex;
-    private int tempSnakeLevel;
+    private int tempScore;
     private int tempId;
     private string tempName;
     AndroidJavaObject currentActivity;
@@ -2891,9 +2891,9 @@ public class GameManager : MonoBehaviour
                 }
             }
 
-            tempSnakeLevel = listedScores[i];
+            tempScore = listedScores[i];
             listedScores[i] = listedScores[maxIndex];
-            listedScores[maxIndex] = tempSnakeLevel;
+            listedScores[maxIndex] = tempScore;
 
             tempId = listedIds[i];
             listedIds[i] = listedIds[maxIndex];
