@@ -14,7 +14,7 @@ public class StartBiggerPanel : Panel
     public Image snakesImage;
 
     private Tweener startBiggerCountdownTween;
-    private Tweener startBiggerSnakesBeatSequence;
+    private Tweener startBiggerSnakesBeatTween;
     private Tweener startBiggerPopInTween;
 
     void Awake()
@@ -69,13 +69,13 @@ public class StartBiggerPanel : Panel
         snakesParent.localScale = Vector3.one;
         snakesImage.fillAmount = 1f;
 
-        startBiggerSnakesBeatSequence = snakesParent.DOScale(1.1f, 0.4f).SetLoops(-1, LoopType.Yoyo);
+        startBiggerSnakesBeatTween = snakesParent.DOScale(1.1f, 0.4f).SetLoops(-1, LoopType.Yoyo);
         // The fill drains over 7.5 s; when empty it ends the pulse and closes as a decline.
         startBiggerCountdownTween = snakesImage.DOFillAmount(0, 7.5f).SetEase(Ease.Linear).OnComplete(() =>
         {
             AnalyticUtility.SendEvent("UI_Button_StartBiggerPanel_Expired", AnalyticPlatform.GameAnalytics);
             AnalyticUtility.LogUI_ButtonEvent("StartBiggerPanel", "Expired");
-            startBiggerSnakesBeatSequence.Kill();
+            startBiggerSnakesBeatTween.Kill();
             Close();
         });
     }
@@ -90,9 +90,9 @@ public class StartBiggerPanel : Panel
         {
             startBiggerCountdownTween.Kill();
         }
-        if (startBiggerSnakesBeatSequence != null && startBiggerSnakesBeatSequence.IsActive())
+        if (startBiggerSnakesBeatTween != null && startBiggerSnakesBeatTween.IsActive())
         {
-            startBiggerSnakesBeatSequence.Kill();
+            startBiggerSnakesBeatTween.Kill();
         }
     }
 }
